@@ -1794,11 +1794,4 @@ namespace ZenraTix
         }
         #endregion
     }
-    /// <summary>
-    /// Common contract for setting tabs: a routed event raised when any setting on the tab changes.
-    /// </summary>
-    public interface Tab_BasicInterface
-    {
-        event RoutedEventHandler ChangeValueEvent;
-    }
 }

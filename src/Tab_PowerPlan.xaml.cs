@@ -424,22 +424,22 @@ namespace ZenraTix {
                     switch (m_currentPowerSceme)
                     {
                         case (int)ECOModes.ECO_GAMMING:
-                            MSIECO.CECO.SetECOPowerScheme(MSIECO.CECO.EnumECOPS.GAMING);
+                            MSIECO.CECO.SetECOPowerScheme(MSIECO.CECO.EnumECOPS.ECO_GAMMING);
                             break;
                         case (int)ECOModes.ECO_MOVIE:
-                            MSIECO.CECO.SetECOPowerScheme(MSIECO.CECO.EnumECOPS.MOVIE);
+                            MSIECO.CECO.SetECOPowerScheme(MSIECO.CECO.EnumECOPS.ECO_MOVIE);
                             break;
                         case (int)ECOModes.ECO_PRESENTATION:
-                            MSIECO.CECO.SetECOPowerScheme(MSIECO.CECO.EnumECOPS.PRESENTATION);
+                            MSIECO.CECO.SetECOPowerScheme(MSIECO.CECO.EnumECOPS.ECO_PRESENTATION);
                             break;
                         case (int)ECOModes.ECO_OFFICE:
-                            MSIECO.CECO.SetECOPowerScheme(MSIECO.CECO.EnumECOPS.OFFICE);
+                            MSIECO.CECO.SetECOPowerScheme(MSIECO.CECO.EnumECOPS.ECO_OFFICE);
                             break;
                         case (int)ECOModes.ECO_TURBOBATTERY:
-                            MSIECO.CECO.SetECOPowerScheme(MSIECO.CECO.EnumECOPS.TURBOBATTERY);
+                            MSIECO.CECO.SetECOPowerScheme(MSIECO.CECO.EnumECOPS.ECO_TURBOBATTERY);
                             break;
                         case (int)ECOModes.ECO_DISABLE:
-                            MSIECO.CECO.SetECOPowerScheme(MSIECO.CECO.EnumECOPS.DISABLE);
+                            MSIECO.CECO.SetECOPowerScheme(MSIECO.CECO.EnumECOPS.ECO_DISABLE);
                             break;
                         case (int)ECOModes.BALANCED:
                             // The Click handler is taken off while the button is checked in code,
