@@ -967,10 +967,8 @@ namespace ZenraTix
                                         }
                                         else
                                         {
-                                            // Unlike the other writes, F9 is written here as a
-                                            // decimal string.
                                             System.Threading.Thread.Sleep(50);
-                                            m_MemIO_t.Write("F9", System.Convert.ToString(tmpint));
+                                            m_MemIO_t.Write("F9", tmpint.ToString("X"));
 
                                             System.Threading.Thread.Sleep(50);
                                             m_MemIO_t.Write("F0", startCharge);//start 0x63
@@ -1254,7 +1252,7 @@ namespace ZenraTix
                                         else
                                         {
                                             System.Threading.Thread.Sleep(50);
-                                            m_MemIO_t.Write("F9", System.Convert.ToString(tmpint1));
+                                            m_MemIO_t.Write("F9", tmpint1.ToString("X"));
                                             System.Threading.Thread.Sleep(50);
                                             m_MemIO_t.Write("F0", startCharge);
 
@@ -1335,7 +1333,7 @@ namespace ZenraTix
                                         else
                                         {
                                             System.Threading.Thread.Sleep(50);
-                                            m_MemIO_t.Write("F9", System.Convert.ToString(tmpint1));
+                                            m_MemIO_t.Write("F9", tmpint1.ToString("X"));
                                             System.Threading.Thread.Sleep(50);
                                             m_MemIO_t.Write("F0", l_startlevel);
                                             System.Threading.Thread.Sleep(50);
@@ -1663,7 +1661,7 @@ namespace ZenraTix
                 else
                 {
                     System.Threading.Thread.Sleep(50);
-                    m_MemIO_t.Write("F9", System.Convert.ToString(tmpint));
+                    m_MemIO_t.Write("F9", tmpint.ToString("X"));
 
                     System.Threading.Thread.Sleep(50);
                     m_MemIO_t.Write("F0", startCharge);
@@ -1743,7 +1741,7 @@ namespace ZenraTix
                 else
                 {
                     System.Threading.Thread.Sleep(50);
-                    m_MemIO_t.Write("F9", System.Convert.ToString(tmpint));
+                    m_MemIO_t.Write("F9", tmpint.ToString("X"));
 
                     System.Threading.Thread.Sleep(50);
                     m_MemIO_t.Write("F0", startCharge);
@@ -1942,9 +1940,7 @@ namespace ZenraTix
             {
                 m_MemIO_t.SetEC(m_MemIO_t.EC_HIGH, m_MemIO_t.EC_Ram_Address);
                 m_MemIO_t.SetEC(m_MemIO_t.EC_LOW, "CF");
-                // The MemoryIO path passes the value as a decimal string, whereas the read above
-                // parsed hex.
-                m_MemIO_t.SetEC(m_MemIO_t.EC_DATA, value.ToString());
+                m_MemIO_t.SetEC(m_MemIO_t.EC_DATA, value.ToString("X"));
             }
         }
         //add for check ACLine plug after battery remove @2019/12/13

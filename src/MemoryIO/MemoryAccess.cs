@@ -98,17 +98,16 @@ namespace MemoryIO
         {
             int iVal = 0;
             bool bOK;
-            iVal = NativeNamedPipeClient.ReadPort(Convert.ToInt32(IO1), out bOK);
+            iVal = NativeNamedPipeClient.ReadPort(Convert.ToInt32(IO1, 16), out bOK);
             return iVal.ToString("X");
         }
 
         /// <summary>
-        /// Both strings go through Convert.ToInt32 without a base, so they are parsed as base-10
-        /// numbers, not hex.
+        /// Both strings are parsed as hex, as every caller passes them: "6C", "F9", "0B".
         /// </summary>
         public void SetEC(String IO, String ECRAM)
         {
-            NativeNamedPipeClient.WritePort(Convert.ToInt32(IO), Convert.ToInt32(ECRAM));
+            NativeNamedPipeClient.WritePort(Convert.ToInt32(IO, 16), Convert.ToInt32(ECRAM, 16));
         }
 
         /// <summary>
@@ -172,8 +171,8 @@ namespace MemoryIO
 
         /// <summary>
         /// Reads one SMBus word from the battery for the given command. On the WMI path the command
-        /// string is parsed as hex. On the port path it is passed to SetEC, which parses it as
-        /// decimal. Returns 0 when the bus is busy or the transfer times out, and -1 when the WMI
+        /// string is parsed as hex. On the port path it is passed to SetEC, which parses it as hex
+        /// too. Returns 0 when the bus is busy or the transfer times out, and -1 when the WMI
         /// completion status stays bad after the retries.
         /// </summary>
         public int RunSMBusCommandAndGetDate(String byCommand)
@@ -930,8 +929,8 @@ namespace MemoryIO
 
 
                 // On the port path, offset CF plays the role of the WMI control byte: 10 is
-                // written before the transfers and 0 after them. Both values are parsed as decimal
-                // by SetEC.
+                // written before the transfers and 0 after them. Both values are parsed as hex by
+                // SetEC.
                 this.SetEC(EC_HIGH, EC_Ram_Address);
                 this.SetEC(EC_LOW, "CF");
                 this.SetEC(EC_DATA, "10");
