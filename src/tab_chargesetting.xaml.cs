@@ -210,9 +210,7 @@ namespace ZenraTix
                 {
                     System.Threading.Thread.Sleep(50);
 
-                    // This path writes F9 in decimal with Convert.ToString but F0 and F1 as hex
-                    // strings.
-                    m_MemIO.Write("F9", Convert.ToString(ec_ret_val));
+                    m_MemIO.Write("F9", ec_ret_val.ToString("X"));
                     System.Threading.Thread.Sleep(50);
 
                     m_MemIO.Write("F0", hexString);
@@ -297,7 +295,7 @@ namespace ZenraTix
                 {
                     System.Threading.Thread.Sleep(50);
 
-                    m_MemIO.Write("F9", Convert.ToString(ec_ret_val));
+                    m_MemIO.Write("F9", ec_ret_val.ToString("X"));
                     System.Threading.Thread.Sleep(50);
 
                     m_MemIO.Write("F0", hexString);
@@ -428,8 +426,8 @@ namespace ZenraTix
         }
 
         /// <summary>
-        /// Setting true saves the current choices; setting false discards unsaved edits by
-        /// reloading the saved ones. Neither path writes to the controller.
+        /// Setting true saves the current choices and writes them to the controller; setting false
+        /// discards unsaved edits by reloading the saved ones.
         /// </summary>
         public bool IsApplyPowerPlan
         {
@@ -460,6 +458,7 @@ namespace ZenraTix
             Settings.Default.Tab_CS_MC_StopLevel = uxStopLevel.LevalValue;
 
             Settings.Default.Save();
+            CSSyncChargeSettingToEC();
         }
     }
 }
