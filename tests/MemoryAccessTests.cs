@@ -1,12 +1,14 @@
 using MemoryIO;
+using MSIWMIACPI2;
 using Stubs;
 using Xunit;
 
 namespace ZenraTix.Tests
 {
     /// <summary>
-    /// MemoryAccess against the emulated controller. Every test starts from a reset controller;
-    /// the tests share it, so they run one at a time (xunit runs one class's tests in turn).
+    /// MemoryAccess against the emulated controller, on the WMI path (version 2) and the port path
+    /// (version 1). Every test starts from a reset controller; the tests share it, so they stay in
+    /// this one class, whose tests xunit runs one at a time.
     /// </summary>
     public class MemoryAccessTests
     {
@@ -15,31 +17,68 @@ namespace ZenraTix.Tests
             EmbeddedController.Reset();
         }
 
-        [Fact]
-        public void WordReadReturnsTheBatteryWord()
+        static MemoryAccess Open(int wmiVersion)
+        {
+            WmiAcpiLib2.ReportedMajorVersion = wmiVersion;
+            return new MemoryAccess();
+        }
+
+        [Theory]
+        [InlineData(2)]
+        [InlineData(1)]
+        public void WordReadReturnsTheBatteryWord(int wmiVersion)
         {
             EmbeddedController.SetWord(0x17, 312);
 
-            Assert.Equal(312, new MemoryAccess().RunSMBusCommandAndGetDate("17"));
+            Assert.Equal(312, Open(wmiVersion).RunSMBusCommandAndGetDate("17"));
         }
 
-        [Fact]
-        public void PFAndOperationStatusComeInDocumentedOrder()
+        [Theory]
+        [InlineData(2)]
+        [InlineData(1)]
+        public void PFAndOperationStatusComeInDocumentedOrder(int wmiVersion)
         {
             EmbeddedController.SetBlock(0x53, new byte[] { 0x11, 0x22, 0x33, 0x44 });
 
-            int[] status = new MemoryAccess().RunSMBusCommandAndGetPFAndOPerationStatus("53");
+            int[] status = Open(wmiVersion).RunSMBusCommandAndGetPFAndOPerationStatus("53");
 
             // PF byte 1, OP byte 1, PF byte 2, OP byte 2: the block's bytes 1, 0, 3, 2.
             Assert.Equal(new[] { 0x22, 0x11, 0x44, 0x33 }, status);
         }
 
-        [Fact]
-        public void WordReadFromAnAbsentBatteryReturnsMinusOne()
+        [Theory]
+        [InlineData(2, -1)]
+        [InlineData(1, 0)]
+        public void WordReadFromAnAbsentBatteryFails(int wmiVersion, int expected)
         {
             EmbeddedController.BatteryPresent = false;
 
-            Assert.Equal(-1, new MemoryAccess().RunSMBusCommandAndGetDate("17"));
+            Assert.Equal(expected, Open(wmiVersion).RunSMBusCommandAndGetDate("17"));
+        }
+
+        [Fact]
+        public void RegisterWrittenOnThePortPathReadsBack()
+        {
+            MemoryAccess memory = Open(1);
+
+            // The charge tab writes a stop level of 80 as "50".
+            memory.Write("F0", "50");
+
+            Assert.Equal("50", memory.Read("F0"));
+        }
+
+        [Fact]
+        public void BackDoorFailsOnlyWhereA0ToA3AllReadFF()
+        {
+            MemoryAccess memory = Open(1);
+            Assert.True(memory.CheckBackDoor());
+
+            foreach (string register in new[] { "A0", "A1", "A2", "A3" })
+            {
+                memory.Write(register, "FF");
+            }
+
+            Assert.False(memory.CheckBackDoor());
         }
     }
 }
