@@ -65,10 +65,6 @@ namespace ZenraTix
             uxStartLevel.uxUPBtn.Click += UxUPBtn_Click2;
             uxStartLevel.uxDownBtn.Click += UxUPBtn_Click2;
 
-            // Keeps the start level at least 10 below the stop level; a stop level of 80 caps the
-            // start level at 70.
-            uxStartLevel.MaxValue = uxStopLevel.LevalValue - 10;
-
             // Runs after the handlers are attached, but uxValueTextBox_TextChanged raises nothing
             // until IsLoaded, so loading saved values does not report a change.
             LoadingUserSavedSetting();
@@ -356,6 +352,10 @@ namespace ZenraTix
                 uxStopLevel.IsEnabled = false;
                 uxStartLevel.IsEnabled = false;
             }
+
+            // Keeps the start level at least 10 below the stop level; a stop level of 80 caps the
+            // start level at 70.
+            uxStartLevel.MaxValue = uxStopLevel.LevalValue - 10;
         }
 
         private void uxValueTextBox_TextChanged(object sender, TextChangedEventArgs e)
@@ -405,14 +405,13 @@ namespace ZenraTix
         }
 
         /// <summary>
-        /// Only reports a change. Manual Charge stays checked and both level controls keep their
-        /// current state.
+        /// Leaves the tab as unchecking Manual Charge does: Manual unchecked, both levels disabled
+        /// and back at 70 and 80, and a change reported.
         /// </summary>
         private void uxTabCS_AutoCharge_Click(object sender, RoutedEventArgs e)
         {
-            RoutedEventArgs newEvent = new RoutedEventArgs();
-            newEvent.RoutedEvent = ChangeValueEvent;
-            RaiseEvent(newEvent);
+            uxTabCS_ManualCharge.IsChecked = false;
+            uxTabCS_ManualCharge_Click(sender, e);
         }
 
         /// <summary>
