@@ -399,9 +399,9 @@ namespace ZenraTix
             }
 
 
-            // A day belongs to a week through the culture's calendar rule and first day of week.
-            // Days from another year that share the week number are not excluded.
-            var weekinform = from target in root.Descendants("Information").Where(target => weekIndex == cal.GetWeekOfYear(DateTime.Parse(target.Attribute("Date").Value), dfi.CalendarWeekRule, dfi.FirstDayOfWeek)).OrderBy(target => target.Attribute("Date").Value)
+            // A day belongs to a week through the culture's calendar rule and first day of week,
+            // in the same year, as the month query below also checks.
+            var weekinform = from target in root.Descendants("Information").Where(target => latestHireDate.Year == DateTime.Parse(target.Attribute("Date").Value).Year && weekIndex == cal.GetWeekOfYear(DateTime.Parse(target.Attribute("Date").Value), dfi.CalendarWeekRule, dfi.FirstDayOfWeek)).OrderBy(target => target.Attribute("Date").Value)
                       select target;   //LiNQ查詢
 
 

@@ -196,6 +196,10 @@ namespace ZenraTix {
 
         private void uxPowerSaverRB_Click(object sender, RoutedEventArgs e)
         {
+            RoutedEventArgs newEventArgs = new RoutedEventArgs();
+            newEventArgs.RoutedEvent = ChangeValueEvent;
+            RaiseEvent(newEventArgs);
+
             // One handler serves all three buttons and picks the scheme by control name. These
             // strings must match the x:Name values in the XAML.
             string strName = (sender as RadioButton).Name;
@@ -271,9 +275,10 @@ namespace ZenraTix {
             }
 
             //This week
-            if (strToday != this.uxWeekDay.Text)
+            string strWeek = getWeekTitle();
+            if (strWeek != this.uxWeekDay.Text)
             {
-                this.uxWeekDay.Text = strToday;
+                this.uxWeekDay.Text = strWeek;
                 SettingPowerPlan.resetWeek();
             }
 
@@ -316,20 +321,7 @@ namespace ZenraTix {
             this.uxDailyDay.Text = DateTime.Now.ToString("dddd,dd MMMM yyyy", CultureInfo.InvariantCulture);
 
             //This week
-            DateTime startweek = getWeekUpOfDate(DateTime.Now, DayOfWeek.Sunday);
-            DateTime endweek = getWeekUpOfDate(DateTime.Now, DayOfWeek.Saturday);
-            // The week range is cut to the current year. A week across New Year ends on 31 Dec or
-            // starts on 1 Jan of this year.
-            if (endweek.Year != DateTime.Now.Year)
-            {
-                endweek = new DateTime(DateTime.Now.Year, 12, 31);
-            }
-            if (startweek.Year != DateTime.Now.Year)
-            {
-                startweek = new DateTime(DateTime.Now.Year, 1, 1);
-            }
-            string strWeek = startweek.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture) + "-" + endweek.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
-            this.uxWeekDay.Text = strWeek;
+            this.uxWeekDay.Text = getWeekTitle();
 
             //This Mohth
             this.month28.Visibility = Visibility.Hidden;
@@ -352,6 +344,26 @@ namespace ZenraTix {
                     break;
             }
             this.uxMonthDay.Text = DateTime.Now.ToString("MMMM yyyy", CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// The title of the current Sunday-to-Saturday week, as "yyyy/MM/dd-yyyy/MM/dd".
+        /// </summary>
+        private static string getWeekTitle()
+        {
+            DateTime startweek = getWeekUpOfDate(DateTime.Now, DayOfWeek.Sunday);
+            DateTime endweek = getWeekUpOfDate(DateTime.Now, DayOfWeek.Saturday);
+            // The week range is cut to the current year. A week across New Year ends on 31 Dec or
+            // starts on 1 Jan of this year.
+            if (endweek.Year != DateTime.Now.Year)
+            {
+                endweek = new DateTime(DateTime.Now.Year, 12, 31);
+            }
+            if (startweek.Year != DateTime.Now.Year)
+            {
+                startweek = new DateTime(DateTime.Now.Year, 1, 1);
+            }
+            return startweek.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture) + "-" + endweek.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
         }
 
         /// <summary>
