@@ -317,9 +317,15 @@ namespace ZenraTix
             MIVOLIX_UTILITY,
         };
 
+        /// <summary>
+        /// Returns to the ready layout after a completed refresh, keeping the step 5 headline, and
+        /// puts Stop back and Finish away for the next refresh.
+        /// </summary>
         private void Ux_bd_refresh_btn_finish_Click(object sender, RoutedEventArgs e)
         {
-
+            ShowReadyLayout();
+            ux_bd_refresh_btn_stop.Visibility = Visibility.Visible;
+            ux_bd_refresh_btn_finish.Visibility = Visibility.Hidden;
         }
 
         private void ux_bd_btn_stop_refresh_cancel_Click(object sender, RoutedEventArgs e)
@@ -1437,18 +1443,26 @@ namespace ZenraTix
                 refreshStatus = "実施中";
                 ux_bd_txt_show_battery_refresh_status.Text = refreshStatus;
 
-                try
-                {
-                    m_currentPowerSceme = CECO.GetDefaultPowerScheme();
-                    if (m_currentPowerSceme != 9)
-                    {
-                        CECO.SetECOPowerScheme((CECO.EnumECOPS)ECOModes.MIVOLIX_UTILITY);
-                    }
-                }
-                catch { }
-
                 WorkTimer_Battery_Refresh.Change(TimeSpan.FromMilliseconds(0), TimeSpan.FromMilliseconds(1000));
             }
+        }
+
+        /// <summary>
+        /// The layout shown when no refresh runs: the refresh panel hidden, the diagnostic and the
+        /// Close and Start buttons shown, and the green bar at its full width.
+        /// </summary>
+        private void ShowReadyLayout()
+        {
+            ux_bd_txt_simple_diagnostic.Visibility = Visibility.Visible;
+            ux_bd_txt_battery_status.Visibility = Visibility.Visible;
+            ux_bd_ready_to_refresh.Visibility = Visibility.Visible;
+            ux_bd_btn_close_utility.Visibility = Visibility.Visible;
+            ux_bd_btn_start_refresh.Visibility = Visibility.Visible;
+            ux_bd_txt_battery_percentage.Visibility = Visibility.Hidden;
+            ux_bd_image_battery_green.Width = 131;
+            ux_bd_image_showChargingStatus_discharge.Visibility = Visibility.Hidden;
+            ux_bd_image_showChargingStatus_charge.Visibility = Visibility.Hidden;
+            ux_bd_battery_refresh.Visibility = Visibility.Hidden;
         }
 
         // add for stop battery resfresh 2019/5/15
@@ -1530,18 +1544,9 @@ namespace ZenraTix
                     break;
             }
 
-            ux_bd_txt_simple_diagnostic.Visibility = Visibility.Visible;
-            ux_bd_txt_battery_status.Visibility = Visibility.Visible;
             ux_bd_txt_simple_dignostic_headline.Text = "バッテリーICによる";
             ux_bd_txt_simple_dignostic_result.Text = "簡易判定結果";
-            ux_bd_ready_to_refresh.Visibility = Visibility.Visible;
-            ux_bd_btn_close_utility.Visibility = Visibility.Visible;
-            ux_bd_btn_start_refresh.Visibility = Visibility.Visible;
-            ux_bd_txt_battery_percentage.Visibility = Visibility.Hidden;
-            ux_bd_image_battery_green.Width = 131;
-            ux_bd_image_showChargingStatus_discharge.Visibility = Visibility.Hidden;
-            ux_bd_image_showChargingStatus_charge.Visibility = Visibility.Hidden;
-            ux_bd_battery_refresh.Visibility = Visibility.Hidden;
+            ShowReadyLayout();
 
             int startLevel = Properties.Settings.Default.Tab_CS_MC_StartLevel;
             int stopLevel = Properties.Settings.Default.Tab_CS_MC_StopLevel;
