@@ -361,26 +361,32 @@ namespace ZenraTix
         /// <param name="e"></param>
         private void uxStopDate4_LostFocus(object sender, RoutedEventArgs e)
         {
-            // Profile 5 date check. Unlike the profile 1 handler, this one has no try, so
-            // unparsable date text throws out of the handler.
-            DateTime stopdate = Convert.ToDateTime(this.uxStopDate4.Text);
-            DateTime startdate = Convert.ToDateTime(this.uxStartDate4.Text);
+            // Profile 5 date check, with the same rule and message as the profile 1 handler.
+            try
+            {
+                DateTime stopdate = Convert.ToDateTime(this.uxStopDate4.Text);
+                DateTime startdate = Convert.ToDateTime(this.uxStartDate4.Text);
 
-            // A stop date on the same day as the start date is allowed; only an earlier stop date
-            // is rejected.
-            if (stopdate < startdate)
+                // A stop date on the same day as the start date is allowed; only an earlier stop
+                // date is rejected.
+                if (stopdate < startdate)
+                {
+                    MessageBox.Show("設定日に誤りがあります。設定日を再確認してください。");//AddMessage
+
+                    //20160913
+                    if (sender == uxStopDate4)
+                    {
+                        this.uxStopDate4.Text = startdate.ToString();//20160913
+                    }
+                    else
+                    {
+                        this.uxStartDate4.Text = stopdate.ToString();//20160913
+                    }
+                }
+            }
+            catch
             {
                 MessageBox.Show("設定日に誤りがあります。設定日を再確認してください。");//AddMessage
-
-                //20160913
-                if (sender == uxStopDate4)
-                {
-                    this.uxStopDate4.Text = startdate.ToString();//20160913
-                }
-                else
-                {
-                    this.uxStartDate4.Text = stopdate.ToString();//20160913
-                }
             }
         }
         /// <summary>
@@ -391,22 +397,29 @@ namespace ZenraTix
         private void uxStopDate3_LostFocus(object sender, RoutedEventArgs e)
         {
             // Same date rule as profile 5, applied to profile 4.
-            DateTime stopdate = Convert.ToDateTime(this.uxStopDate3.Text);
-            DateTime startdate = Convert.ToDateTime(this.uxStartDate3.Text);
+            try
+            {
+                DateTime stopdate = Convert.ToDateTime(this.uxStopDate3.Text);
+                DateTime startdate = Convert.ToDateTime(this.uxStartDate3.Text);
 
-            if (stopdate < startdate)
+                if (stopdate < startdate)
+                {
+                    MessageBox.Show("設定日に誤りがあります。設定日を再確認してください。");//AddMessage
+
+                    //20160913
+                    if (sender == uxStopDate3)
+                    {
+                        this.uxStopDate3.Text = startdate.ToString();//20160913
+                    }
+                    else
+                    {
+                        this.uxStartDate3.Text = stopdate.ToString();//20160913
+                    }
+                }
+            }
+            catch
             {
                 MessageBox.Show("設定日に誤りがあります。設定日を再確認してください。");//AddMessage
-
-                //20160913
-                if (sender == uxStopDate3)
-                {
-                    this.uxStopDate3.Text = startdate.ToString();//20160913
-                }
-                else
-                {
-                    this.uxStartDate3.Text = stopdate.ToString();//20160913
-                }
             }
         }
         /// <summary>
@@ -417,22 +430,29 @@ namespace ZenraTix
         private void uxStopDate2_LostFocus(object sender, RoutedEventArgs e)
         {
             // Same date rule as profile 5, applied to profile 3.
-            DateTime stopdate = Convert.ToDateTime(this.uxStopDate2.Text);
-            DateTime startdate = Convert.ToDateTime(this.uxStartDate2.Text);
+            try
+            {
+                DateTime stopdate = Convert.ToDateTime(this.uxStopDate2.Text);
+                DateTime startdate = Convert.ToDateTime(this.uxStartDate2.Text);
 
-            if (stopdate < startdate)
+                if (stopdate < startdate)
+                {
+                    MessageBox.Show("設定日に誤りがあります。設定日を再確認してください。");//AddMessage
+
+                    //20160913
+                    if (sender == uxStopDate2)
+                    {
+                        this.uxStopDate2.Text = startdate.ToString();//20160913
+                    }
+                    else
+                    {
+                        this.uxStartDate2.Text = stopdate.ToString();//20160913
+                    }
+                }
+            }
+            catch
             {
                 MessageBox.Show("設定日に誤りがあります。設定日を再確認してください。");//AddMessage
-
-                //20160913
-                if (sender == uxStopDate2)
-                {
-                    this.uxStopDate2.Text = startdate.ToString();//20160913
-                }
-                else
-                {
-                    this.uxStartDate2.Text = stopdate.ToString();//20160913
-                }
             }
         }
         /// <summary>
@@ -443,22 +463,29 @@ namespace ZenraTix
         private void uxStopDate1_LostFocus(object sender, RoutedEventArgs e)
         {
             // Same date rule as profile 5, applied to profile 2.
-            DateTime stopdate = Convert.ToDateTime(this.uxStopDate1.Text);
-            DateTime startdate = Convert.ToDateTime(this.uxStartDate1.Text);
+            try
+            {
+                DateTime stopdate = Convert.ToDateTime(this.uxStopDate1.Text);
+                DateTime startdate = Convert.ToDateTime(this.uxStartDate1.Text);
 
-            if (stopdate < startdate)
+                if (stopdate < startdate)
+                {
+                    MessageBox.Show("設定日に誤りがあります。設定日を再確認してください。");//AddMessage
+
+                    //20160913
+                    if (sender == uxStopDate1)
+                    {
+                        this.uxStopDate1.Text = startdate.ToString();//20160913
+                    }
+                    else
+                    {
+                        this.uxStartDate1.Text = stopdate.ToString();//20160913
+                    }
+                }
+            }
+            catch
             {
                 MessageBox.Show("設定日に誤りがあります。設定日を再確認してください。");//AddMessage
-
-                //20160913
-                if (sender == uxStopDate1)
-                {
-                    this.uxStopDate1.Text = startdate.ToString();//20160913
-                }
-                else
-                {
-                    this.uxStartDate1.Text = stopdate.ToString();//20160913
-                }
             }
         }
 
