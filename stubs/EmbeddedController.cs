@@ -8,7 +8,8 @@ namespace Stubs
 {
     public static class EmbeddedController
     {
-        const int Protocol = 0, Status = 1, Address = 2, Command = 3, Data = 4, Count = 0x24;
+        // The SMBus host controller's registers, as MemoryAccess writes them.
+        internal const int Protocol = 0, Status = 1, Address = 2, Command = 3, Data = 4, Count = 0x24;
         const byte Battery = 0x16, ManufacturerAccess = 0x00, ManufacturerData = 0x23;
 
         static readonly byte[] registers = new byte[256];
@@ -48,8 +49,9 @@ namespace Stubs
         /// <summary>A protocol written to register 0 runs the transfer at once.</summary>
         internal static void Write(int register, int value)
         {
-            registers[register & 0xFF] = (byte)value;
-            if ((register & 0xFF) == Protocol && value != 0)
+            register &= 0xFF;
+            registers[register] = (byte)value;
+            if (register == Protocol && value != 0)
             {
                 registers[Status] = Transfer((byte)value) ? (byte)0x80 : (byte)0x90;
                 registers[Protocol] = 0;

@@ -33,24 +33,24 @@ namespace MSIWMIACPI2
                 case Methods.Set_Data:
                     EmbeddedController.Write(index, input[0]);
                     return true;
-                case Methods.Get_SMBUS when index <= 1:
+                case Methods.Get_SMBUS when index == EmbeddedController.Protocol || index == EmbeddedController.Status:
                     output[1] = EmbeddedController.Read(index);
                     return true;
                 case Methods.Get_SMBUS when index == 3 || index == 4:
                     for (int i = 0; i < 16; i++)
                     {
-                        output[1 + i] = EmbeddedController.Read(4 + (index - 3) * 16 + i);
+                        output[1 + i] = EmbeddedController.Read(EmbeddedController.Data + (index - 3) * 16 + i);
                     }
                     return true;
                 case Methods.Set_SMBUS when index == 0:
-                    EmbeddedController.Write(0, input[0]);
+                    EmbeddedController.Write(EmbeddedController.Protocol, input[0]);
                     return true;
                 case Methods.Set_SMBUS when index == 2:
-                    EmbeddedController.Write(2, input[0]);
-                    EmbeddedController.Write(3, input[1]);
+                    EmbeddedController.Write(EmbeddedController.Address, input[0]);
+                    EmbeddedController.Write(EmbeddedController.Command, input[1]);
                     return true;
                 case Methods.Set_SMBUS when index == 5:
-                    EmbeddedController.Write(0x24, input[0]);
+                    EmbeddedController.Write(EmbeddedController.Count, input[0]);
                     return true;
                 default:
                     output[0] = 0;
