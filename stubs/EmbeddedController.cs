@@ -15,6 +15,7 @@ namespace Stubs
         static readonly byte[] registers = new byte[256];
         static readonly Dictionary<int, int> words = new Dictionary<int, int>();
         static readonly Dictionary<int, byte[]> blocks = new Dictionary<int, byte[]>();
+        static readonly Dictionary<int, byte[]> commandBlocks = new Dictionary<int, byte[]>();
 
         /// <summary>Whether the smart battery answers on the bus.</summary>
         public static bool BatteryPresent { get; set; } = true;
@@ -31,12 +32,19 @@ namespace Stubs
             blocks[manufacturerAccess] = block;
         }
 
+        /// <summary>Sets the block any other command returns, such as a text field.</summary>
+        public static void SetCommandBlock(byte command, byte[] block)
+        {
+            commandBlocks[command] = block;
+        }
+
         /// <summary>Clears the registers and the battery, and reports WMI version 2 again.</summary>
         public static void Reset()
         {
             Array.Clear(registers, 0, registers.Length);
             words.Clear();
             blocks.Clear();
+            commandBlocks.Clear();
             BatteryPresent = true;
             MSIWMIACPI2.WmiAcpiLib2.ReportedMajorVersion = 2;
         }
@@ -65,7 +73,8 @@ namespace Stubs
             {
                 return false;
             }
-            switch (protocol)
+            // Bit 7 is the host controller's PEC flag: such a transfer is answered like its plain form.
+            switch (protocol & 0x7F)
             {
                 case 0x09:
                     words.TryGetValue(command, out int word);
@@ -75,9 +84,17 @@ namespace Stubs
                 case 0x08:
                     words[command] = registers[Data] | (registers[Data + 1] << 8);
                     return true;
-                case 0x0B when command == ManufacturerData:
-                    words.TryGetValue(ManufacturerAccess, out int access);
-                    blocks.TryGetValue(access, out byte[] block);
+                case 0x0B:
+                    byte[] block;
+                    if (command == ManufacturerData)
+                    {
+                        words.TryGetValue(ManufacturerAccess, out int access);
+                        blocks.TryGetValue(access, out block);
+                    }
+                    else
+                    {
+                        commandBlocks.TryGetValue(command, out block);
+                    }
                     block = block ?? new byte[0];
                     Array.Copy(block, 0, registers, Data, Math.Min(block.Length, 32));
                     registers[Count] = (byte)block.Length;

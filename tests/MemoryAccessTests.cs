@@ -47,6 +47,35 @@ namespace ZenraTix.Tests
         }
 
         [Theory]
+        [InlineData(2)]
+        [InlineData(1)]
+        public void WordReadAfterABlockReadTakesOnlyTheWordsTwoBytes(int wmiVersion)
+        {
+            EmbeddedController.SetWord(0x17, 120);
+            EmbeddedController.SetBlock(0x54, new byte[] { 0x07, 0x00, 0x40, 0x01 });
+            MemoryAccess memory = Open(wmiVersion);
+
+            memory.RunSMBusCommandAndGetPFAndOPerationStatus("54");
+
+            Assert.Equal(120, memory.RunSMBusCommandAndGetDate("17"));
+        }
+
+        [Theory]
+        [InlineData(2, false)]
+        [InlineData(1, false)]
+        [InlineData(1, true)]
+        public void TextReadReturnsTheBatteryText(int wmiVersion, bool withPec)
+        {
+            EmbeddedController.SetCommandBlock(0x21, System.Text.Encoding.ASCII.GetBytes("bq20z45"));
+            MemoryAccess memory = Open(wmiVersion);
+
+            string text = withPec ? memory.RunSMBusCommandAndGetSlaveDate("21", 7) : memory.RunSMBusCommandAndGetDate("21", 7);
+
+            // The WMI path decodes the whole 32-byte block, so NULs follow the text.
+            Assert.Equal("bq20z45", text.TrimEnd('\0'));
+        }
+
+        [Theory]
         [InlineData(2, -1)]
         [InlineData(1, 0)]
         public void WordReadFromAnAbsentBatteryFails(int wmiVersion, int expected)

@@ -341,7 +341,7 @@ namespace MemoryIO
                     Thread.Sleep(10);
 
                     // The data block is fetched as two 16-byte halves, using index 3 for the first
-                    // half and index 4 for the second. Only the first four bytes decide the
+                    // half and index 4 for the second. Only the first two bytes decide the
                     // result.
                     byte[] pData = new byte[32];
                     Method_Index = 0x3;
@@ -380,9 +380,9 @@ namespace MemoryIO
 
 
 
-                    // The first four bytes are read little-endian. For example, bytes 10 0E 00 00
-                    // give 0x0E10, which is 3600.
-                    return BitConverter.ToInt32(pData, 0);
+                    // The word is the first two bytes, low byte first, as on the port path. For
+                    // example, bytes 10 0E give 0x0E10, which is 3600.
+                    return pData[0] | (pData[1] << 8);
                 }
 
 
