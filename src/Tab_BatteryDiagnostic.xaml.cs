@@ -1448,8 +1448,9 @@ namespace ZenraTix
         }
 
         /// <summary>
-        /// The layout shown when no refresh runs: the refresh panel hidden, the diagnostic and the
-        /// Close and Start buttons shown, and the green bar at its full width.
+        /// The layout shown when no refresh runs: the refresh panel hidden with its steps cleared,
+        /// the diagnostic and the Close and Start buttons shown, and the green bar at its full
+        /// width.
         /// </summary>
         private void ShowReadyLayout()
         {
@@ -1463,12 +1464,22 @@ namespace ZenraTix
             ux_bd_image_showChargingStatus_discharge.Visibility = Visibility.Hidden;
             ux_bd_image_showChargingStatus_charge.Visibility = Visibility.Hidden;
             ux_bd_battery_refresh.Visibility = Visibility.Hidden;
+            ux_bd_refresh_image_discharge_step1.Visibility = Visibility.Hidden;
+            ux_bd_refresh_image_charge_step2.Visibility = Visibility.Hidden;
+            ux_bd_refresh_image_discharge_step3.Visibility = Visibility.Hidden;
+            ux_bd_refresh_image_charge_step4.Visibility = Visibility.Hidden;
+            ux_bd_refresh_image_complete_step5.Visibility = Visibility.Hidden;
+            ux_bd_refresh_line1.Visibility = Visibility.Hidden;
+            ux_bd_refresh_line2.Visibility = Visibility.Hidden;
+            ux_bd_refresh_line3.Visibility = Visibility.Hidden;
+            ux_bd_refresh_line4.Visibility = Visibility.Hidden;
         }
 
         // add for stop battery resfresh 2019/5/15
         private void StopBatteryRefreshProcess()
         {
             WorkTimer_Battery_Refresh.Change(-1, -1);
+            WorkTimer_CheckConditions.Change(-1, -1);
 
             DischargeBattery(false);
 
@@ -1489,15 +1500,6 @@ namespace ZenraTix
                 ux_bd_txt_show_battery_refresh_status.Text = "未実施";
             }
             startAnimation = false;
-            ux_bd_refresh_image_discharge_step1.Visibility = Visibility.Hidden;
-            ux_bd_refresh_image_charge_step2.Visibility = Visibility.Hidden;
-            ux_bd_refresh_image_discharge_step3.Visibility = Visibility.Hidden;
-            ux_bd_refresh_image_charge_step4.Visibility = Visibility.Hidden;
-            ux_bd_refresh_image_complete_step5.Visibility = Visibility.Hidden;
-            ux_bd_refresh_line1.Visibility = Visibility.Hidden;
-            ux_bd_refresh_line2.Visibility = Visibility.Hidden;
-            ux_bd_refresh_line3.Visibility = Visibility.Hidden;
-            ux_bd_refresh_line4.Visibility = Visibility.Hidden;
             // This always stops the step 1 animation, because the step was reset to 1 just above.
             RunAnimation(iBatteryRefresh, false);
             switch (m_currentPowerSceme)
