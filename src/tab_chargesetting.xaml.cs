@@ -326,7 +326,6 @@ namespace ZenraTix
 
             // 同步
             uxStartLevel.LevalValue = uxStopLevel.LevalValue - 10;
-            this.uxStartLevel.uxValueTextBox.TextChanged -= new TextChangedEventHandler(this.uxValueTextBox_TextChanged);
             uxStartLevel.MaxValue = uxStopLevel.LevalValue - 10;
         }
 
@@ -395,9 +394,7 @@ namespace ZenraTix
                 // Start is set before stop, and the maximum is recalculated afterwards; with stop
                 // at 80 the start maximum becomes 70.
                 uxStartLevel.LevalValue = 70;
-                this.uxStartLevel.uxValueTextBox.TextChanged -= new TextChangedEventHandler(this.uxValueTextBox_TextChanged);
                 uxStopLevel.LevalValue = 80;
-                this.uxStopLevel.uxValueTextBox.TextChanged -= new TextChangedEventHandler(this.uxValueTextBox_TextChanged);
 
                 //Update Max/Min
                 uxStartLevel.MaxValue = uxStopLevel.LevalValue - 10;
