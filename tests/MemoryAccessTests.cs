@@ -66,13 +66,26 @@ namespace ZenraTix.Tests
         [InlineData(1, true)]
         public void TextReadReturnsTheBatteryText(int wmiVersion, bool withPec)
         {
-            EmbeddedController.SetCommandBlock(0x21, System.Text.Encoding.ASCII.GetBytes("bq20z45"));
+            // A byte below 0x10, here a leading count, must keep its two hex digits on the port path.
+            EmbeddedController.SetCommandBlock(0x21, System.Text.Encoding.ASCII.GetBytes("\u0007bq20z45"));
             MemoryAccess memory = Open(wmiVersion);
 
-            string text = withPec ? memory.RunSMBusCommandAndGetSlaveDate("21", 7) : memory.RunSMBusCommandAndGetDate("21", 7);
+            string text = withPec ? memory.RunSMBusCommandAndGetSlaveDate("21", 8) : memory.RunSMBusCommandAndGetDate("21", 8);
 
             // The WMI path decodes the whole 32-byte block, so NULs follow the text.
-            Assert.Equal("bq20z45", text.TrimEnd('\0'));
+            Assert.Equal("\u0007bq20z45", text.TrimEnd('\0'));
+        }
+
+        [Theory]
+        [InlineData(2, "BF")]
+        [InlineData(1, "CF")]
+        public void PFReadThatFailsClearsTheControlByteAgain(int wmiVersion, string controlRegister)
+        {
+            EmbeddedController.BatteryPresent = false;
+            MemoryAccess memory = Open(wmiVersion);
+
+            Assert.Equal(new int[4], memory.RunSMBusCommandAndGetPFAndOPerationStatus("53"));
+            Assert.Equal("00", memory.Read(controlRegister));
         }
 
         [Theory]

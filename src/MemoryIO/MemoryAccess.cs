@@ -91,15 +91,15 @@ namespace MemoryIO
         }
 
         /// <summary>
-        /// Returns the port value as uppercase hex with no padding, so 0x05 comes back as "5", not
-        /// "05". Callers that join several reads get strings of varying length.
+        /// Returns the port value as two uppercase hex digits, so 0x05 comes back as "05". Callers
+        /// that join several reads get two characters for each byte.
         /// </summary>
         public String GetEC(String IO1, String Data)
         {
             int iVal = 0;
             bool bOK;
             iVal = NativeNamedPipeClient.ReadPort(Convert.ToInt32(IO1, 16), out bOK);
-            return iVal.ToString("X");
+            return iVal.ToString("X2");
         }
 
         /// <summary>
@@ -499,7 +499,8 @@ namespace MemoryIO
                     }
 
                     // Reads the control byte at 0xBF and sets bit 1 in it before the command is
-                    // sent. The same bit is cleared again once the bytes have been read.
+                    // sent. The same bit is cleared again once the bytes have been read, or once a
+                    // transfer has failed through its retries.
                     Method_Index = 0xBF;
                     InputValue = new byte[1];
 
@@ -658,6 +659,14 @@ namespace MemoryIO
                             i++;
                             continue;
                         }
+                        // Clears bit 1 of the control byte again, as after a good read.
+                        try
+                        {
+                            _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_Data, 0xBF, new byte[1] { Convert.ToByte(data1 & ~0x2) }, out OutputValue);
+                        }
+                        catch (System.Exception)
+                        {
+                        }
                         return new int[4];
                     }
 
@@ -786,6 +795,13 @@ namespace MemoryIO
                                 i++;
                                 continue;
                             }
+                            try
+                            {
+                                _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_Data, 0xBF, new byte[1] { Convert.ToByte(data1 & ~0x2) }, out OutputValue);
+                            }
+                            catch (System.Exception)
+                            {
+                            }
                             return new int[4];
                         }
 
@@ -796,13 +812,14 @@ namespace MemoryIO
                         byte[] InputValue_PF1 = new byte[1];
                         byte[] OutputValue_PF1 = new byte[32];
                         int PF1_Value;
+                        status = 0;
                         try
                         {
                             for (int j = 1; j < 10; j++)
                             {
                                 // For these reads, success is judged by output byte 0 equal to 1,
-                                // not by the call's return value. If no attempt succeeds, status
-                                // keeps the value from the previous read.
+                                // not by the call's return value. If no attempt succeeds, the
+                                // byte is 0.
                                 _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Get_Data, (byte)Method_Index_PF1, InputValue_PF1, out OutputValue_PF1);
                                 if (OutputValue_PF1[0] == 1)
                                 {
@@ -821,6 +838,7 @@ namespace MemoryIO
                         byte[] InputValue_OPStage1 = new byte[1];
                         byte[] OutputValue_OPStage1 = new byte[32];
                         int OPStage1_Value;
+                        status = 0;
                         try
                         {
                             for (int j = 1; j < 10; j++)
@@ -843,6 +861,7 @@ namespace MemoryIO
                         byte[] InputValue_PF2 = new byte[1];
                         byte[] OutputValue_PF2 = new byte[32];
                         int PF2_Value;
+                        status = 0;
                         try
                         {
                             for (int j = 1; j < 10; j++)
@@ -865,6 +884,7 @@ namespace MemoryIO
                         byte[] InputValue_OPStage2 = new byte[1];
                         byte[] OutputValue_OPStage2 = new byte[32];
                         int OPStage2_Value;
+                        status = 0;
                         try
                         {
                             for (int j = 1; j < 10; j++)
@@ -929,8 +949,8 @@ namespace MemoryIO
 
 
                 // On the port path, offset CF plays the role of the WMI control byte: 10 is
-                // written before the transfers and 0 after them. Both values are parsed as hex by
-                // SetEC.
+                // written before the transfers and 0 after them, or after a failed one. Both values
+                // are parsed as hex by SetEC.
                 this.SetEC(EC_HIGH, EC_Ram_Address);
                 this.SetEC(EC_LOW, "CF");
                 this.SetEC(EC_DATA, "10");
@@ -972,6 +992,9 @@ namespace MemoryIO
                 // completion check that must read 128.
                 if (status != 128)
                 {
+                    this.SetEC(EC_HIGH, EC_Ram_Address);
+                    this.SetEC(EC_LOW, "CF");
+                    this.SetEC(EC_DATA, "0");
                     return new int[4];
                 }
 
@@ -1006,6 +1029,9 @@ namespace MemoryIO
                 status = int.Parse(GetEC(EC_DATA, " "), System.Globalization.NumberStyles.AllowHexSpecifier);
                 if (status != 128)
                 {
+                    this.SetEC(EC_HIGH, EC_Ram_Address);
+                    this.SetEC(EC_LOW, "CF");
+                    this.SetEC(EC_DATA, "0");
                     return new int[4];
                 }
 
@@ -1319,7 +1345,7 @@ namespace MemoryIO
                     // All 32 bytes are decoded, so unused trailing bytes come back as NUL
                     // characters in the string.
                     string OEMDate = System.Text.Encoding.Default.GetString(pData);
-                    OEMDate.Trim();
+                    OEMDate = OEMDate.Trim();
                     return OEMDate;
 
                 }
@@ -1395,7 +1421,7 @@ namespace MemoryIO
                 }
                 StringBuilder StringRet = new StringBuilder();
                 // The joined hex text is split into two-character pairs, and each pair becomes one
-                // character. This matches the bytes only when every read returned two hex digits.
+                // character.
                 for (int i1 = 0; i1 <= (b.Length - 2); i1 = i1 + 2)
                 {
                     StringRet.Append(Convert.ToString(Convert.ToChar(int.Parse(b.Substring(i1, 2), System.Globalization.NumberStyles.AllowHexSpecifier))));
