@@ -256,10 +256,8 @@ namespace ZenraTix
             if (maxWeek < targetMax)
                 MaxWeek = maxWeek + 160000;
 
-            // The height is set after any rescale, from the max that was in effect before it. The
-            // bar can therefore be drawn too tall by the ratio of the rescale until the next
-            // reading.
-            rect.Height = height;
+            // The height is set after any rescale, from the max now in effect.
+            rect.Height = week[currentWeek] / maxWeek * 185;
         }
 
         static void setMonthVaule(double Value)
@@ -272,7 +270,7 @@ namespace ZenraTix
             if (maxMonth < targetMax)
                 MaxMonth = maxMonth + 160000;
 
-            rect.Height = height;
+            rect.Height = month[currentMonth] / maxMonth * 185;
         }
 
         static void setDailyVaue(double Value)
@@ -285,7 +283,7 @@ namespace ZenraTix
             if (maxDaily < targetMax)
                 MaxDaily = maxDaily + 30000;
 
-            rect.Height = height;
+            rect.Height = hours[currentHour] / maxDaily * 185;
         }
 
        public static void resetHours()
@@ -368,9 +366,9 @@ namespace ZenraTix
             }
             var root = doc.Element("root");
 
-            // Days are matched by comparing short date strings in the current culture. A file
-            // written under another culture's date format may fail to parse or fail to match.
-            var day = root.Descendants("Information").Where(target => latestHireDate.ToShortDateString() == DateTime.Parse(target.Attribute("Date").Value).ToShortDateString())
+            // Dates and values are stored and parsed in the invariant culture, so a change of the
+            // user's regional format still reads the file.
+            var day = root.Descendants("Information").Where(target => latestHireDate.ToShortDateString() == DateTime.Parse(target.Attribute("Date").Value, CultureInfo.InvariantCulture).ToShortDateString())
                       .Descendants("Detal").OrderBy(target => int.Parse(target.Attribute("Houre").Value));   //LiNQ查詢
 
 
@@ -389,7 +387,7 @@ namespace ZenraTix
                 if (iTemporary > 23)
                     break;
 
-                hours.Add(double.Parse(detal.Attribute("PowerValue").Value));
+                hours.Add(double.Parse(detal.Attribute("PowerValue").Value, CultureInfo.InvariantCulture));
                 iTemporary++;
             }
 
@@ -401,7 +399,7 @@ namespace ZenraTix
 
             // A day belongs to a week through the culture's calendar rule and first day of week,
             // in the same year, as the month query below also checks.
-            var weekinform = from target in root.Descendants("Information").Where(target => latestHireDate.Year == DateTime.Parse(target.Attribute("Date").Value).Year && weekIndex == cal.GetWeekOfYear(DateTime.Parse(target.Attribute("Date").Value), dfi.CalendarWeekRule, dfi.FirstDayOfWeek)).OrderBy(target => target.Attribute("Date").Value)
+            var weekinform = from target in root.Descendants("Information").Where(target => latestHireDate.Year == DateTime.Parse(target.Attribute("Date").Value, CultureInfo.InvariantCulture).Year && weekIndex == cal.GetWeekOfYear(DateTime.Parse(target.Attribute("Date").Value, CultureInfo.InvariantCulture), dfi.CalendarWeekRule, dfi.FirstDayOfWeek)).OrderBy(target => target.Attribute("Date").Value)
                       select target;   //LiNQ查詢
 
 
@@ -411,19 +409,19 @@ namespace ZenraTix
                 double _count = 0;
                 foreach (var detal in data.Descendants("Detal").Select(target=>target))
                 {
-                   _count += double.Parse(detal.Attribute("PowerValue").Value);
+                   _count += double.Parse(detal.Attribute("PowerValue").Value, CultureInfo.InvariantCulture);
                 }
                 // The Power attribute of each day is recomputed from its Detal values, which
                 // changes the in-memory document. That change reaches disk with the next save.
-                data.Attribute("Power").Value = _count.ToString();
+                data.Attribute("Power").Value = _count.ToString(CultureInfo.InvariantCulture);
             }
 
             // Grouping by date sums any duplicate Information elements for the same day into one
             // slot.
             var GroupWeek = from num in weekinform
-                            group num by DateTime.Parse(num.Attribute("Date").Value) into g
+                            group num by DateTime.Parse(num.Attribute("Date").Value, CultureInfo.InvariantCulture) into g
                             orderby g.Key.DayOfWeek
-                            select new { Power = g.Sum(num => double.Parse(num.Attribute("Power").Value)), week = g.Key.DayOfWeek.ToString("d") };
+                            select new { Power = g.Sum(num => double.Parse(num.Attribute("Power").Value, CultureInfo.InvariantCulture)), week = g.Key.DayOfWeek.ToString("d") };
 
             iTemporary = 0;
             foreach (var detal in GroupWeek)
@@ -452,7 +450,7 @@ namespace ZenraTix
 
 
 
-            var monthData = from target in root.Descendants("Information").Where(target => year == DateTime.Parse(target.Attribute("Date").Value).Year && monthly == DateTime.Parse(target.Attribute("Date").Value).Month).OrderBy(target => target.Attribute("Date").Value)
+            var monthData = from target in root.Descendants("Information").Where(target => year == DateTime.Parse(target.Attribute("Date").Value, CultureInfo.InvariantCulture).Year && monthly == DateTime.Parse(target.Attribute("Date").Value, CultureInfo.InvariantCulture).Month).OrderBy(target => target.Attribute("Date").Value)
                             select target;   //LiNQ查詢
 
             foreach (var data in monthData)
@@ -460,17 +458,17 @@ namespace ZenraTix
                 double _count = 0;
                 foreach (var detal in data.Descendants("Detal").Select(target => target))
                 {
-                    _count += double.Parse(detal.Attribute("PowerValue").Value);
+                    _count += double.Parse(detal.Attribute("PowerValue").Value, CultureInfo.InvariantCulture);
                 }
-                data.Attribute("Power").Value = _count.ToString();
+                data.Attribute("Power").Value = _count.ToString(CultureInfo.InvariantCulture);
             }
 
 
 
             var monthGroup = from num in monthData
-                            group num by DateTime.Parse(num.Attribute("Date").Value) into g
+                            group num by DateTime.Parse(num.Attribute("Date").Value, CultureInfo.InvariantCulture) into g
                             orderby g.Key
-                            select new { Power = g.Sum(num => double.Parse(num.Attribute("Power").Value)), day = g.Key.Day };
+                            select new { Power = g.Sum(num => double.Parse(num.Attribute("Power").Value, CultureInfo.InvariantCulture)), day = g.Key.Day };
 
             // The month list is always padded to 31 entries, whatever the month's length. The
             // entries beyond the month are hidden when the chart is drawn.
@@ -557,7 +555,7 @@ namespace ZenraTix
                 time = time.AddHours(-1);
             }
 
-            var end = from target in root.Descendants("Information").Where(target => time.ToShortDateString() == DateTime.Parse(target.Attribute("Date").Value).ToShortDateString())
+            var end = from target in root.Descendants("Information").Where(target => time.ToShortDateString() == DateTime.Parse(target.Attribute("Date").Value, CultureInfo.InvariantCulture).ToShortDateString())
                       select target;   //LiNQ查詢
 
             var detal = from target in end.Descendants("Detal").Where(target => time.Hour.ToString() == target.Attribute("Houre").Value)
@@ -568,12 +566,12 @@ namespace ZenraTix
             if (end.Count() == 0)
             {
                 XElement element = new XElement("Information",
-                        new XAttribute("Date", time.ToShortDateString()),
+                        new XAttribute("Date", time.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture)),
                         new XAttribute("Power", "0"));
 
                 XElement detalElement = new XElement("Detal",
                     new XAttribute("Houre", time.Hour),
-                    new XAttribute("PowerValue", hours[currentHour].ToString()));
+                    new XAttribute("PowerValue", hours[currentHour].ToString(CultureInfo.InvariantCulture)));
                 element.Add(detalElement);
                 root.Add(element);
             }
@@ -582,7 +580,7 @@ namespace ZenraTix
                 detal.Remove();
                 XElement detalElement = new XElement("Detal",
                     new XAttribute("Houre", time.Hour),
-                    new XAttribute("PowerValue", hours[currentHour].ToString()));
+                    new XAttribute("PowerValue", hours[currentHour].ToString(CultureInfo.InvariantCulture)));
 
 
                 end.Last().Add(detalElement);
