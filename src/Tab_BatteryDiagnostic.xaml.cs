@@ -479,8 +479,9 @@ namespace ZenraTix
                 // The division is done in integers before the result is widened to double, so the
                 // ratio is truncated. For example, FCC 4200 and RC 5000 give 84, not 84.0. If i_RC
                 // is 0, the division throws and the catch leaves BJ_CapacityAndCycleCount with
-                // whatever value it held before.
-                double bJ_FC = i_FCC * 100 / i_RC;
+                // whatever value it held before. A failed read (-1) of either gives -1, which the
+                // matrix takes as a failed read.
+                double bJ_FC = (i_FCC == -1 || i_RC == -1) ? -1 : i_FCC * 100 / i_RC;
                 BJ_CapacityAndCycleCount = CheckBatteryThresholdMatrix(i_CycleCount, bJ_FC, i_Status, judge_year);
             }
             catch
@@ -1002,9 +1003,9 @@ namespace ZenraTix
                                         DischargeBattery(true);
                                         System.Threading.Thread.Sleep(100);
                                     }
-                                    // The step ends only on exactly 5%. A reading that skips that
-                                    // value keeps the step running.
-                                    if (RSOC == 5)
+                                    // The step ends at 5% or below, so a reading that skips 5% or a
+                                    // refresh started below it still ends the discharge.
+                                    if (RSOC <= 5)
                                     {
                                         startAnimation = false;
                                         RunAnimation(1, false);
@@ -1064,7 +1065,7 @@ namespace ZenraTix
                                         DischargeBattery(true);
                                         System.Threading.Thread.Sleep(100);
                                     }
-                                    if (RSOC == 5)
+                                    if (RSOC <= 5)
                                     {
                                         startAnimation = false;
                                         RunAnimation(3, false);
@@ -1173,10 +1174,8 @@ namespace ZenraTix
                                         tmpString1 = m_MemIO_t.Read("F9");
                                     }
 
-                                    // This test does not treat null as empty. A failed WMI read
-                                    // leaves null, so byte.Parse throws, and the whole tick is
-                                    // abandoned in the outer catch.
-                                    if (!(tmpString1 == "" || tmpString1 == " "))
+                                    // A failed read leaves tmpint1 at 0.
+                                    if (!(string.IsNullOrEmpty(tmpString1) || string.IsNullOrWhiteSpace(tmpString1)))
                                     {
                                         tmpByte1[0] = byte.Parse(tmpString1, System.Globalization.NumberStyles.HexNumber);
                                         tmpint1 = tmpByte1[0];
@@ -1489,11 +1488,10 @@ namespace ZenraTix
             sec = 0;
             passtime = "";
             DateTime dt_refreshDate = Properties.Settings.Default.Tab_BD_Last_Refresh_Date;
-            // 19771212 marks "never refreshed". Here the time uses hh, a 12-hour clock with no
-            // AM/PM, unlike the HH used in the log.
+            // 19771212 marks "never refreshed".
             if (dt_refreshDate.ToString("yyyyMMdd", new CultureInfo("en-US")) != "19771212")
             {
-                ux_bd_txt_show_battery_refresh_status.Text = "前回リフレッシュ日: " + Properties.Settings.Default.Tab_BD_Last_Refresh_Date.ToString("yyyyMMdd hh:mm:ss", new CultureInfo("en-US"));
+                ux_bd_txt_show_battery_refresh_status.Text = "前回リフレッシュ日: " + Properties.Settings.Default.Tab_BD_Last_Refresh_Date.ToString("yyyyMMdd HH:mm:ss", new CultureInfo("en-US"));
             }
             else
             {
@@ -2085,7 +2083,7 @@ namespace ZenraTix
                 ux_bd_txt_show_battery_refresh_status.Text = Properties.Settings.Default.Tab_BD_Last_Refresh_Status;
                 if (ux_bd_txt_show_battery_refresh_status.Text == "完了")
                 {
-                    ux_bd_txt_show_battery_refresh_status.Text = "前回リフレッシュ日: " + Properties.Settings.Default.Tab_BD_Last_Refresh_Date.ToString("yyyyMMdd hh:mm:ss", new CultureInfo("en-US"));
+                    ux_bd_txt_show_battery_refresh_status.Text = "前回リフレッシュ日: " + Properties.Settings.Default.Tab_BD_Last_Refresh_Date.ToString("yyyyMMdd HH:mm:ss", new CultureInfo("en-US"));
                 }
                 b_Battery_exit = true;
             }
