@@ -183,42 +183,55 @@ namespace ZenraTix
         /// <param name="e"></param>
         private void UxStopTime_LostFocus(object sender, RoutedEventArgs e)
         {
-            // Convert.ToDateTime throws on empty or unparsable date text, and this handler does
-            // not catch it.
-            DateTime stopdate = Convert.ToDateTime(this.uxStopDate.Text);
-            DateTime startdate = Convert.ToDateTime(this.uxStartDate.Text);
-
-            // The time order is checked only when both dates are the same day; across different
-            // days the stop time may be earlier than the start time.
-            if (stopdate == startdate)
+            // Focus that moves between the hour and minute boxes stays inside the time control,
+            // so the time is checked only once it leaves the control.
+            if ((sender as UIElement).IsKeyboardFocusWithin)
             {
-                // Both times are parsed as "H:M" on the same day, so only hour and minute take
-                // part in the comparison; for example, 9:30 against 17:00 passes.
-                string strst = this.uxStartTime.uxHourTB.Text + ":" + this.uxStartTime.uxMinTB.Text;
-                string strstp = this.uxStopTime.uxHourTB.Text + ":" + this.uxStopTime.uxMinTB.Text;
-                DateTime st = Convert.ToDateTime(strst);
+                return;
+            }
+            try
+            {
+                // Convert.ToDateTime throws on empty or unparsable date text, which the catch
+                // reports as the date handlers do.
+                DateTime stopdate = Convert.ToDateTime(this.uxStopDate.Text);
+                DateTime startdate = Convert.ToDateTime(this.uxStartDate.Text);
 
-                // Equal start and stop times pass; only a stop time strictly earlier than the
-                // start time is rejected.
-                if (DateTime.Compare(Convert.ToDateTime(strstp), st) < 0)
+                // The time order is checked only when both dates are the same day; across different
+                // days the stop time may be earlier than the start time.
+                if (stopdate == startdate)
                 {
-                    MessageBox.Show("設定時間に誤りがあります。設定時間を再確認してください。");//AddMessage
+                    // Both times are parsed as "H:M" on the same day, so only hour and minute take
+                    // part in the comparison; for example, 9:30 against 17:00 passes.
+                    string strst = this.uxStartTime.uxHourTB.Text + ":" + this.uxStartTime.uxMinTB.Text;
+                    string strstp = this.uxStopTime.uxHourTB.Text + ":" + this.uxStopTime.uxMinTB.Text;
+                    DateTime st = Convert.ToDateTime(strst);
 
-                    //20160913
-                    if (sender == uxStopTime)
+                    // Equal start and stop times pass; only a stop time strictly earlier than the
+                    // start time is rejected.
+                    if (DateTime.Compare(Convert.ToDateTime(strstp), st) < 0)
                     {
-                        this.uxStopTime.uxHourTB.Text = this.uxStartTime.uxHourTB.Text;//20160913
-                        this.uxStopTime.uxMinTB.Text = this.uxStartTime.uxMinTB.Text;//20160913
+                        MessageBox.Show("設定時間に誤りがあります。設定時間を再確認してください。");//AddMessage
+
+                        //20160913
+                        if (sender == uxStopTime)
+                        {
+                            this.uxStopTime.uxHourTB.Text = this.uxStartTime.uxHourTB.Text;//20160913
+                            this.uxStopTime.uxMinTB.Text = this.uxStartTime.uxMinTB.Text;//20160913
+                        }
+                        else
+                        {
+                            this.uxStartTime.uxHourTB.Text = this.uxStopTime.uxHourTB.Text;//20160913
+                            this.uxStartTime.uxMinTB.Text = this.uxStopTime.uxMinTB.Text;//20160913
+                        }
+                        // Returning here leaves both times equal, so the next check on this profile
+                        // passes.
+                        return;
                     }
-                    else
-                    {
-                        this.uxStartTime.uxHourTB.Text = this.uxStopTime.uxHourTB.Text;//20160913
-                        this.uxStartTime.uxMinTB.Text = this.uxStopTime.uxMinTB.Text;//20160913
-                    }
-                    // Returning here leaves both times equal, so the next check on this profile
-                    // passes.
-                    return;
                 }
+            }
+            catch
+            {
+                MessageBox.Show("設定日に誤りがあります。設定日を再確認してください。");//AddMessage
             }
         }
 
@@ -227,32 +240,43 @@ namespace ZenraTix
         /// </summary>
         private void UxStopTime1_LostFocus(object sender, RoutedEventArgs e)
         {
-            DateTime stopdate = Convert.ToDateTime(this.uxStopDate1.Text);
-            DateTime startdate = Convert.ToDateTime(this.uxStartDate1.Text);
-
-            if (stopdate == startdate)
+            if ((sender as UIElement).IsKeyboardFocusWithin)
             {
-                string strst = this.uxStartTime1.uxHourTB.Text + ":" + this.uxStartTime1.uxMinTB.Text;
-                string strstp = this.uxStopTime1.uxHourTB.Text + ":" + this.uxStopTime1.uxMinTB.Text;
-                DateTime st = Convert.ToDateTime(strst);
+                return;
+            }
+            try
+            {
+                DateTime stopdate = Convert.ToDateTime(this.uxStopDate1.Text);
+                DateTime startdate = Convert.ToDateTime(this.uxStartDate1.Text);
 
-                if (DateTime.Compare(Convert.ToDateTime(strstp), st) < 0)
+                if (stopdate == startdate)
                 {
-                    MessageBox.Show("設定時間に誤りがあります。設定時間を再確認してください。");//AddMessage
+                    string strst = this.uxStartTime1.uxHourTB.Text + ":" + this.uxStartTime1.uxMinTB.Text;
+                    string strstp = this.uxStopTime1.uxHourTB.Text + ":" + this.uxStopTime1.uxMinTB.Text;
+                    DateTime st = Convert.ToDateTime(strst);
 
-                    //20160913
-                    if (sender == uxStopTime1)
+                    if (DateTime.Compare(Convert.ToDateTime(strstp), st) < 0)
                     {
-                        this.uxStopTime1.uxHourTB.Text = this.uxStartTime1.uxHourTB.Text;//20160913
-                        this.uxStopTime1.uxMinTB.Text = this.uxStartTime1.uxMinTB.Text;//20160913
+                        MessageBox.Show("設定時間に誤りがあります。設定時間を再確認してください。");//AddMessage
+
+                        //20160913
+                        if (sender == uxStopTime1)
+                        {
+                            this.uxStopTime1.uxHourTB.Text = this.uxStartTime1.uxHourTB.Text;//20160913
+                            this.uxStopTime1.uxMinTB.Text = this.uxStartTime1.uxMinTB.Text;//20160913
+                        }
+                        else
+                        {
+                            this.uxStartTime1.uxHourTB.Text = this.uxStopTime1.uxHourTB.Text;//20160913
+                            this.uxStartTime1.uxMinTB.Text = this.uxStopTime1.uxMinTB.Text;//20160913
+                        }
+                        return;
                     }
-                    else
-                    {
-                        this.uxStartTime1.uxHourTB.Text = this.uxStopTime1.uxHourTB.Text;//20160913
-                        this.uxStartTime1.uxMinTB.Text = this.uxStopTime1.uxMinTB.Text;//20160913
-                    }
-                    return;
                 }
+            }
+            catch
+            {
+                MessageBox.Show("設定日に誤りがあります。設定日を再確認してください。");//AddMessage
             }
         }
         /// <summary>
@@ -260,32 +284,43 @@ namespace ZenraTix
         /// </summary>
         private void UxStopTime2_LostFocus(object sender, RoutedEventArgs e)
         {
-            DateTime stopdate = Convert.ToDateTime(this.uxStopDate2.Text);
-            DateTime startdate = Convert.ToDateTime(this.uxStartDate2.Text);
-
-            if (stopdate == startdate)
+            if ((sender as UIElement).IsKeyboardFocusWithin)
             {
-                string strst = this.uxStartTime2.uxHourTB.Text + ":" + this.uxStartTime2.uxMinTB.Text;
-                string strstp = this.uxStopTime2.uxHourTB.Text + ":" + this.uxStopTime2.uxMinTB.Text;
-                DateTime st = Convert.ToDateTime(strst);
+                return;
+            }
+            try
+            {
+                DateTime stopdate = Convert.ToDateTime(this.uxStopDate2.Text);
+                DateTime startdate = Convert.ToDateTime(this.uxStartDate2.Text);
 
-                if (DateTime.Compare(Convert.ToDateTime(strstp), st) < 0)
+                if (stopdate == startdate)
                 {
-                    MessageBox.Show("設定時間に誤りがあります。設定時間を再確認してください。");//AddMessage
+                    string strst = this.uxStartTime2.uxHourTB.Text + ":" + this.uxStartTime2.uxMinTB.Text;
+                    string strstp = this.uxStopTime2.uxHourTB.Text + ":" + this.uxStopTime2.uxMinTB.Text;
+                    DateTime st = Convert.ToDateTime(strst);
 
-                    //20160913
-                    if (sender == uxStopTime2)
+                    if (DateTime.Compare(Convert.ToDateTime(strstp), st) < 0)
                     {
-                        this.uxStopTime2.uxHourTB.Text = this.uxStartTime2.uxHourTB.Text;//20160913
-                        this.uxStopTime2.uxMinTB.Text = this.uxStartTime2.uxMinTB.Text;//20160913
+                        MessageBox.Show("設定時間に誤りがあります。設定時間を再確認してください。");//AddMessage
+
+                        //20160913
+                        if (sender == uxStopTime2)
+                        {
+                            this.uxStopTime2.uxHourTB.Text = this.uxStartTime2.uxHourTB.Text;//20160913
+                            this.uxStopTime2.uxMinTB.Text = this.uxStartTime2.uxMinTB.Text;//20160913
+                        }
+                        else
+                        {
+                            this.uxStartTime2.uxHourTB.Text = this.uxStopTime2.uxHourTB.Text;//20160913
+                            this.uxStartTime2.uxMinTB.Text = this.uxStopTime2.uxMinTB.Text;//20160913
+                        }
+                        return;
                     }
-                    else
-                    {
-                        this.uxStartTime2.uxHourTB.Text = this.uxStopTime2.uxHourTB.Text;//20160913
-                        this.uxStartTime2.uxMinTB.Text = this.uxStopTime2.uxMinTB.Text;//20160913
-                    }
-                    return;
                 }
+            }
+            catch
+            {
+                MessageBox.Show("設定日に誤りがあります。設定日を再確認してください。");//AddMessage
             }
         }
         /// <summary>
@@ -293,32 +328,43 @@ namespace ZenraTix
         /// </summary>
         private void UxStopTime3_LostFocus(object sender, RoutedEventArgs e)
         {
-            DateTime stopdate = Convert.ToDateTime(this.uxStopDate3.Text);
-            DateTime startdate = Convert.ToDateTime(this.uxStartDate3.Text);
-
-            if (stopdate == startdate)
+            if ((sender as UIElement).IsKeyboardFocusWithin)
             {
-                string strst = this.uxStartTime3.uxHourTB.Text + ":" + this.uxStartTime3.uxMinTB.Text;
-                string strstp = this.uxStopTime3.uxHourTB.Text + ":" + this.uxStopTime3.uxMinTB.Text;
-                DateTime st = Convert.ToDateTime(strst);
+                return;
+            }
+            try
+            {
+                DateTime stopdate = Convert.ToDateTime(this.uxStopDate3.Text);
+                DateTime startdate = Convert.ToDateTime(this.uxStartDate3.Text);
 
-                if (DateTime.Compare(Convert.ToDateTime(strstp), st) < 0)
+                if (stopdate == startdate)
                 {
-                    MessageBox.Show("設定時間に誤りがあります。設定時間を再確認してください。");//AddMessage
+                    string strst = this.uxStartTime3.uxHourTB.Text + ":" + this.uxStartTime3.uxMinTB.Text;
+                    string strstp = this.uxStopTime3.uxHourTB.Text + ":" + this.uxStopTime3.uxMinTB.Text;
+                    DateTime st = Convert.ToDateTime(strst);
 
-                    //20160913
-                    if (sender == uxStopTime3)
+                    if (DateTime.Compare(Convert.ToDateTime(strstp), st) < 0)
                     {
-                        this.uxStopTime3.uxHourTB.Text = this.uxStartTime3.uxHourTB.Text;//20160913
-                        this.uxStopTime3.uxMinTB.Text = this.uxStartTime3.uxMinTB.Text;//20160913
+                        MessageBox.Show("設定時間に誤りがあります。設定時間を再確認してください。");//AddMessage
+
+                        //20160913
+                        if (sender == uxStopTime3)
+                        {
+                            this.uxStopTime3.uxHourTB.Text = this.uxStartTime3.uxHourTB.Text;//20160913
+                            this.uxStopTime3.uxMinTB.Text = this.uxStartTime3.uxMinTB.Text;//20160913
+                        }
+                        else
+                        {
+                            this.uxStartTime3.uxHourTB.Text = this.uxStopTime3.uxHourTB.Text;//20160913
+                            this.uxStartTime3.uxMinTB.Text = this.uxStopTime3.uxMinTB.Text;//20160913
+                        }
+                        return;
                     }
-                    else
-                    {
-                        this.uxStartTime3.uxHourTB.Text = this.uxStopTime3.uxHourTB.Text;//20160913
-                        this.uxStartTime3.uxMinTB.Text = this.uxStopTime3.uxMinTB.Text;//20160913
-                    }
-                    return;
                 }
+            }
+            catch
+            {
+                MessageBox.Show("設定日に誤りがあります。設定日を再確認してください。");//AddMessage
             }
         }
         /// <summary>
@@ -326,32 +372,43 @@ namespace ZenraTix
         /// </summary>
         private void UxStopTime4_LostFocus(object sender, RoutedEventArgs e)
         {
-            DateTime stopdate = Convert.ToDateTime(this.uxStopDate4.Text);
-            DateTime startdate = Convert.ToDateTime(this.uxStartDate4.Text);
-
-            if (stopdate == startdate)
+            if ((sender as UIElement).IsKeyboardFocusWithin)
             {
-                string strst = this.uxStartTime4.uxHourTB.Text + ":" + this.uxStartTime4.uxMinTB.Text;
-                string strstp = this.uxStopTime4.uxHourTB.Text + ":" + this.uxStopTime4.uxMinTB.Text;
-                DateTime st = Convert.ToDateTime(strst);
+                return;
+            }
+            try
+            {
+                DateTime stopdate = Convert.ToDateTime(this.uxStopDate4.Text);
+                DateTime startdate = Convert.ToDateTime(this.uxStartDate4.Text);
 
-                if (DateTime.Compare(Convert.ToDateTime(strstp), st) < 0)
+                if (stopdate == startdate)
                 {
-                    MessageBox.Show("設定時間に誤りがあります。設定時間を再確認してください。");//AddMessage
+                    string strst = this.uxStartTime4.uxHourTB.Text + ":" + this.uxStartTime4.uxMinTB.Text;
+                    string strstp = this.uxStopTime4.uxHourTB.Text + ":" + this.uxStopTime4.uxMinTB.Text;
+                    DateTime st = Convert.ToDateTime(strst);
 
-                    //20160913
-                    if (sender == uxStopTime4)
+                    if (DateTime.Compare(Convert.ToDateTime(strstp), st) < 0)
                     {
-                        this.uxStopTime4.uxHourTB.Text = this.uxStartTime4.uxHourTB.Text;//20160913
-                        this.uxStopTime4.uxMinTB.Text = this.uxStartTime4.uxMinTB.Text;//20160913
+                        MessageBox.Show("設定時間に誤りがあります。設定時間を再確認してください。");//AddMessage
+
+                        //20160913
+                        if (sender == uxStopTime4)
+                        {
+                            this.uxStopTime4.uxHourTB.Text = this.uxStartTime4.uxHourTB.Text;//20160913
+                            this.uxStopTime4.uxMinTB.Text = this.uxStartTime4.uxMinTB.Text;//20160913
+                        }
+                        else
+                        {
+                            this.uxStartTime4.uxHourTB.Text = this.uxStopTime4.uxHourTB.Text;//20160913
+                            this.uxStartTime4.uxMinTB.Text = this.uxStopTime4.uxMinTB.Text;//20160913
+                        }
+                        return;
                     }
-                    else
-                    {
-                        this.uxStartTime4.uxHourTB.Text = this.uxStopTime4.uxHourTB.Text;//20160913
-                        this.uxStartTime4.uxMinTB.Text = this.uxStopTime4.uxMinTB.Text;//20160913
-                    }
-                    return;
                 }
+            }
+            catch
+            {
+                MessageBox.Show("設定日に誤りがあります。設定日を再確認してください。");//AddMessage
             }
         }
         /// <summary>

@@ -72,7 +72,8 @@ namespace ZenraTix
 
         /// <summary>
         /// Writes the chosen mode to register F9 and the start and stop levels to F0 and F1. F9 is
-        /// read first so that only bit 0x02 is changed and its other bits are written back as read.
+        /// read first so that only bit 0x02 is changed and its other bits are written back as read;
+        /// when it cannot be read, nothing is written.
         /// </summary>
         private void CSSyncChargeSettingToEC()
         {
@@ -118,13 +119,17 @@ namespace ZenraTix
                 ec_value = m_MemIO.Read("F9");
             }
 
-            // When the read fails, ec_ret_val stays 0, so every bit of F9 other than 0x02 is
-            // written back as 0.
+            // When the read fails, nothing is written, so the bits of F9 other than 0x02 are not
+            // cleared.
             if (!string.IsNullOrEmpty(ec_value) && !string.IsNullOrWhiteSpace(ec_value))
             {
                 // The value read is hex text; "A3" becomes 0xA3.
                 values[0] = byte.Parse(ec_value, System.Globalization.NumberStyles.HexNumber);
                 ec_ret_val = values[0];
+            }
+            else
+            {
+                return;
             }
 
             //If Auto Charge Checked

@@ -31,8 +31,9 @@ namespace ZenraTix.Tab_SubUserControl
         {
             get
             {
-                // With an empty box the last stored value is returned instead of parsing.
-                if(string.IsNullOrWhiteSpace(uxValueTextBox.Text))
+                // With an empty box, or one holding only "%", the last stored value is returned
+                // instead of parsing.
+                if(string.IsNullOrWhiteSpace(uxValueTextBox.Text.Replace("%", "")))
                 {
                     return levalValue;
                 }
@@ -67,7 +68,7 @@ namespace ZenraTix.Tab_SubUserControl
         #region 関数(Func)
         private void UxValueTextBox_LostFocus(object sender, RoutedEventArgs e)
         {
-            if (string.IsNullOrWhiteSpace(uxValueTextBox.Text))
+            if (string.IsNullOrWhiteSpace(uxValueTextBox.Text.Replace("%", "")))
             {
                 uxValueTextBox.Text = levalValue.ToString("00") + "%";
                 return;
@@ -108,12 +109,12 @@ namespace ZenraTix.Tab_SubUserControl
             int addOffset = change[0].Offset;
             if (change[0].AddedLength > 0)
             {
-                double num = 0;
+                int leval = 0;
                 // 数字のみであること
                  string replaceText=uxValueTextBox.Text.Replace("%","");
-                // A text that does not parse as a number, e.g. one holding a letter, has the whole
-                // insertion removed and the caret restored.
-                if (!Double.TryParse(replaceText, out num))
+                // A text that does not parse as a whole number, e.g. one holding a letter or a
+                // decimal point, has the whole insertion removed and the caret restored.
+                if (!int.TryParse(replaceText, out leval))
                 {
                     //文字列削除
                     uxTB.Text = uxTB.Text.Remove(addOffset, change[0].AddedLength);
@@ -122,7 +123,6 @@ namespace ZenraTix.Tab_SubUserControl
                     return;
                 }
                 //　数値チェック
-                int leval=int.Parse(replaceText);
                 // More than four characters, or a digit that cannot grow into a value of at least
                 // MinValue, is rejected. E.g. with MinValue 20, "1" gives 10 < 20 and is removed.
                 if (uxTB.Text.Length>4 || leval*10 <minValue)

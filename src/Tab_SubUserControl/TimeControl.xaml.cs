@@ -136,6 +136,8 @@ namespace ZenraTix.Tab_SubUserControl
                         uxHourTB.Text = "23";
                         return;
                     }
+                    // Otherwise the step starts from the stored value, as the up button's does.
+                    uxHourTB.Text = (currentHour - 1).ToString("00");
                 }
                 else
                 {
@@ -164,6 +166,7 @@ namespace ZenraTix.Tab_SubUserControl
                         uxMinTB.Text = "59";
                         return;
                     }
+                    uxMinTB.Text = (currentMin - 1).ToString("00");
                 }
                 else
                 {
@@ -232,12 +235,12 @@ namespace ZenraTix.Tab_SubUserControl
             int addOffset = change[0].Offset;
             if (change[0].AddedLength > 0)
             {
-                double num = 0;
+                int num = 0;
                 // 数字のみであること
-                if (!Double.TryParse(uxTB.Text, out num))
+                if (!int.TryParse(uxTB.Text, out num))
                 {
-                    // A non-numeric insertion is removed whole and the caret is put back where it
-                    // was.
+                    // An insertion that leaves no whole number is removed whole and the caret is
+                    // put back where it was.
                     uxTB.Text = uxTB.Text.Remove(addOffset, change[0].AddedLength);
                     uxTB.Select(addOffset, 0);
                     return;
@@ -246,7 +249,7 @@ namespace ZenraTix.Tab_SubUserControl
                 //　数値チェック
                 if (int.Parse(uxTB.Text) > 59||uxTB.Text.Length>2)
                 {
-                    uxTB.Text = uxTB.Text.Remove(addOffset, 1);
+                    uxTB.Text = uxTB.Text.Remove(addOffset, change[0].AddedLength);
                     uxTB.Select(addOffset, 0);
                     return;
                 }
@@ -262,9 +265,9 @@ namespace ZenraTix.Tab_SubUserControl
             int addOffset = change[0].Offset;
             if (change[0].AddedLength > 0)
             {
-                double num = 0;
+                int num = 0;
                 // 数字のみであること
-                if (!Double.TryParse(uxTB.Text, out num))
+                if (!int.TryParse(uxTB.Text, out num))
                 {
                     uxTB.Text = uxTB.Text.Remove(addOffset, change[0].AddedLength);
                     uxTB.Select(addOffset, 0);
@@ -274,7 +277,7 @@ namespace ZenraTix.Tab_SubUserControl
                 //　数値チェック
                 if (int.Parse(uxTB.Text) > 23 || uxTB.Text.Length > 2)
                 {
-                    uxTB.Text = uxTB.Text.Remove(addOffset, 1);
+                    uxTB.Text = uxTB.Text.Remove(addOffset, change[0].AddedLength);
                     uxTB.Select(addOffset, 0);
                     return;
                 }
