@@ -247,7 +247,7 @@ namespace ZenraTix.Tab_SubUserControl
                 }
                 
                 //　数値チェック
-                if (int.Parse(uxTB.Text) > 59||uxTB.Text.Length>2)
+                if (num > 59||uxTB.Text.Length>2)
                 {
                     uxTB.Text = uxTB.Text.Remove(addOffset, change[0].AddedLength);
                     uxTB.Select(addOffset, 0);
@@ -275,7 +275,7 @@ namespace ZenraTix.Tab_SubUserControl
                 }
 
                 //　数値チェック
-                if (int.Parse(uxTB.Text) > 23 || uxTB.Text.Length > 2)
+                if (num > 23 || uxTB.Text.Length > 2)
                 {
                     uxTB.Text = uxTB.Text.Remove(addOffset, change[0].AddedLength);
                     uxTB.Select(addOffset, 0);
