@@ -365,7 +365,7 @@ namespace ZenraTix
             // Fields are packed into the 16-bit value read with command "1b": bits 0–4 are the
             // day, bits 5–8 the month, and bits 9–15 the year counted from 1980. The bit string is
             // padded to 16 characters and reversed, so bits[k] is bit k of the raw value.
-            int[] bits = Convert.ToString(m_MemIO_t.RunSMBusCommandAndGetDate("1b"), 2)
+            int[] bits = Convert.ToString(m_MemIO_t.RunSMBusCommandAndGetData("1b"), 2)
                 .PadLeft(16, '0')
                 .Select(c => int.Parse(c.ToString()))
                 .ToArray();
@@ -416,16 +416,16 @@ namespace ZenraTix
             // In the example above it is 17 + 5*32 + 40*512 = 20657, equal to the raw register.
             uint uiYear_month_day = uiday_binary + (uimonth_binary * 32) + (uiYear_binary * 512);
 
-            i_CycleCount = m_MemIO_t.RunSMBusCommandAndGetDate("17");
+            i_CycleCount = m_MemIO_t.RunSMBusCommandAndGetData("17");
 
-            i_FCC = m_MemIO_t.RunSMBusCommandAndGetDate("10");
+            i_FCC = m_MemIO_t.RunSMBusCommandAndGetData("10");
 
-            i_RC = m_MemIO_t.RunSMBusCommandAndGetDate("18");
+            i_RC = m_MemIO_t.RunSMBusCommandAndGetData("18");
 
-            i_Status = m_MemIO_t.RunSMBusCommandAndGetDate("16");
+            i_Status = m_MemIO_t.RunSMBusCommandAndGetData("16");
 
-            int[] i_PFStatusArray = m_MemIO_t.RunSMBusCommandAndGetPFAndOPerationStatus("53");
-            int[] i_OperationStatusArray = m_MemIO_t.RunSMBusCommandAndGetPFAndOPerationStatus("54");
+            int[] i_PFStatusArray = m_MemIO_t.RunSMBusCommandAndGetPFAndOperationStatus("53");
+            int[] i_OperationStatusArray = m_MemIO_t.RunSMBusCommandAndGetPFAndOperationStatus("54");
 
             double judge_year = 0.0;
             try
@@ -823,7 +823,7 @@ namespace ZenraTix
                             // Relative state of charge comes from the chip on every tick. The
                             // green bar is scaled from its full width of 131, so for example 50%
                             // gives 65.
-                            RSOC = m_MemIO_t.RunSMBusCommandAndGetDate("0d");
+                            RSOC = m_MemIO_t.RunSMBusCommandAndGetData("0d");
                             ux_bd_image_battery_green.Width = (131 * RSOC) / 100;
 
                             float s1 = Forms.SystemInformation.PowerStatus.BatteryLifePercent * 100;

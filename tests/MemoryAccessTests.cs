@@ -30,7 +30,7 @@ namespace ZenraTix.Tests
         {
             EmbeddedController.SetWord(0x17, 312);
 
-            Assert.Equal(312, Open(wmiVersion).RunSMBusCommandAndGetDate("17"));
+            Assert.Equal(312, Open(wmiVersion).RunSMBusCommandAndGetData("17"));
         }
 
         [Theory]
@@ -40,7 +40,7 @@ namespace ZenraTix.Tests
         {
             EmbeddedController.SetBlock(0x53, new byte[] { 0x11, 0x22, 0x33, 0x44 });
 
-            int[] status = Open(wmiVersion).RunSMBusCommandAndGetPFAndOPerationStatus("53");
+            int[] status = Open(wmiVersion).RunSMBusCommandAndGetPFAndOperationStatus("53");
 
             // PF byte 1, OP byte 1, PF byte 2, OP byte 2: the block's bytes 1, 0, 3, 2.
             Assert.Equal(new[] { 0x22, 0x11, 0x44, 0x33 }, status);
@@ -55,9 +55,9 @@ namespace ZenraTix.Tests
             EmbeddedController.SetBlock(0x54, new byte[] { 0x07, 0x00, 0x40, 0x01 });
             MemoryAccess memory = Open(wmiVersion);
 
-            memory.RunSMBusCommandAndGetPFAndOPerationStatus("54");
+            memory.RunSMBusCommandAndGetPFAndOperationStatus("54");
 
-            Assert.Equal(120, memory.RunSMBusCommandAndGetDate("17"));
+            Assert.Equal(120, memory.RunSMBusCommandAndGetData("17"));
         }
 
         [Theory]
@@ -70,7 +70,7 @@ namespace ZenraTix.Tests
             EmbeddedController.SetCommandBlock(0x21, System.Text.Encoding.ASCII.GetBytes("\u0007bq20z45"));
             MemoryAccess memory = Open(wmiVersion);
 
-            string text = withPec ? memory.RunSMBusCommandAndGetSlaveDate("21", 8) : memory.RunSMBusCommandAndGetDate("21", 8);
+            string text = withPec ? memory.RunSMBusCommandAndGetSlaveData("21", 8) : memory.RunSMBusCommandAndGetData("21", 8);
 
             // The WMI path decodes the whole 32-byte block, so NULs follow the text.
             Assert.Equal("\u0007bq20z45", text.TrimEnd('\0'));
@@ -84,7 +84,7 @@ namespace ZenraTix.Tests
             EmbeddedController.BatteryPresent = false;
             MemoryAccess memory = Open(wmiVersion);
 
-            Assert.Equal(new int[4], memory.RunSMBusCommandAndGetPFAndOPerationStatus("53"));
+            Assert.Equal(new int[4], memory.RunSMBusCommandAndGetPFAndOperationStatus("53"));
             Assert.Equal("00", memory.Read(controlRegister));
         }
 
@@ -95,7 +95,7 @@ namespace ZenraTix.Tests
         {
             EmbeddedController.BatteryPresent = false;
 
-            Assert.Equal(expected, Open(wmiVersion).RunSMBusCommandAndGetDate("17"));
+            Assert.Equal(expected, Open(wmiVersion).RunSMBusCommandAndGetData("17"));
         }
 
         [Fact]

@@ -63,10 +63,10 @@ namespace MemoryIO
         public String Read(String ECRAM)
         {
             // Select ECRAM page index
-            String EC_67 = "6C";
+            String EC_6C = "6C";
             String EC_68 = "68";
             String EC_90 = "90";
-            this.SetEC(EC_67, EC_90);
+            this.SetEC(EC_6C, EC_90);
             System.Threading.Thread.Sleep(14);
             this.SetEC(EC_68, ECRAM);
             System.Threading.Thread.Sleep(14);
@@ -80,10 +80,10 @@ namespace MemoryIO
         public void Write(String ECRAM, String Data)
         {
             // Select ECRAM page index
-            String EC_67 = "6C";
+            String EC_6C = "6C";
             String EC_68 = "68";
             String EC_91 = "91";
-            this.SetEC(EC_67, EC_91);
+            this.SetEC(EC_6C, EC_91);
             System.Threading.Thread.Sleep(51);
             this.SetEC(EC_68, ECRAM);
             System.Threading.Thread.Sleep(51);
@@ -130,7 +130,7 @@ namespace MemoryIO
             }
             else if (this.ReadECRam("4D", "4E", "4F"))
             {
-                this.EC_HIGH = "4D"; ;
+                this.EC_HIGH = "4D";
                 this.EC_LOW = "4E";
                 this.EC_DATA = "4F";
                 return true;
@@ -175,7 +175,7 @@ namespace MemoryIO
         /// too. Returns 0 when the bus is busy or the transfer times out, and -1 when the WMI
         /// completion status stays bad after the retries.
         /// </summary>
-        public int RunSMBusCommandAndGetDate(String byCommand)
+        public int RunSMBusCommandAndGetData(String byCommand)
         {
 
             int i = 0;
@@ -197,7 +197,7 @@ namespace MemoryIO
                         // call that reports success ends the retries.
                         for (int j = 1; j < 10; j++)
                         {
-                            if (_wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Get_SMBUS, (byte)(Method_Index), InputValue, out OutputValue))
+                            if (_wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Get_SMBUS, Method_Index, InputValue, out OutputValue))
                             {
                                 // Byte 1 of the WMI output holds the value. A non-zero status here
                                 // means a transfer is already pending, so the method gives up with
@@ -226,7 +226,7 @@ namespace MemoryIO
                     {
                         for (int j = 1; j < 10; j++)
                         {
-                            if (_wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_SMBUS, (byte)(Method_Index), InputValue, out OutputValue))
+                            if (_wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_SMBUS, Method_Index, InputValue, out OutputValue))
                             {
                                 break;
                             }
@@ -244,7 +244,7 @@ namespace MemoryIO
                     {
                         for (int j = 1; j < 10; j++)
                         {
-                            if (_wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_SMBUS, (byte)(Method_Index), InputValue, out OutputValue))
+                            if (_wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_SMBUS, Method_Index, InputValue, out OutputValue))
                             {
                                 break;
                             }
@@ -262,7 +262,7 @@ namespace MemoryIO
                     {
                         for (int j = 1; j < 10; j++)
                         {
-                            if (_wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_SMBUS, (byte)(Method_Index), InputValue, out OutputValue))
+                            if (_wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_SMBUS, Method_Index, InputValue, out OutputValue))
                             {
                                 break;
                             }
@@ -283,7 +283,7 @@ namespace MemoryIO
                         OutputValue = new byte[32];
                         try
                         {
-                            if (_wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Get_SMBUS, (byte)(Method_Index), InputValue, out OutputValue))
+                            if (_wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Get_SMBUS, Method_Index, InputValue, out OutputValue))
                             {
                                 status = Convert.ToInt32(OutputValue[1]);
 
@@ -314,7 +314,7 @@ namespace MemoryIO
                     {
                         for (int j = 1; j < 10; j++)
                         {
-                            if (_wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Get_SMBUS, (byte)(Method_Index), InputValue, out OutputValue))
+                            if (_wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Get_SMBUS, Method_Index, InputValue, out OutputValue))
                             {
                                 status = Convert.ToInt32(OutputValue[1]);
                                 break;
@@ -350,7 +350,7 @@ namespace MemoryIO
                     {
                         for (int j = 1; j < 10; j++)
                         {
-                            if (_wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Get_SMBUS, (byte)(Method_Index), InputValue, out OutputValue))
+                            if (_wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Get_SMBUS, Method_Index, InputValue, out OutputValue))
                             {
                                 Array.Copy(OutputValue, 1, pData, 0, 16);
                                 break;
@@ -367,7 +367,7 @@ namespace MemoryIO
                     {
                         for (int j = 1; j < 10; j++)
                         {
-                            if (_wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Get_SMBUS, (byte)(Method_Index), InputValue, out OutputValue))
+                            if (_wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Get_SMBUS, Method_Index, InputValue, out OutputValue))
                             {
                                 Array.Copy(OutputValue, 1, pData, 16, 16);
                                 break;
@@ -464,7 +464,7 @@ namespace MemoryIO
         /// Returns four status bytes in the order: PF byte 1, OP byte 1, PF byte 2, OP byte 2. Any
         /// failure returns four zeros, which callers cannot tell apart from all-clear status bytes.
         /// </summary>
-        public int[] RunSMBusCommandAndGetPFAndOPerationStatus(String byCommand)
+        public int[] RunSMBusCommandAndGetPFAndOperationStatus(String byCommand)
         {
             int i = 0;
             int status;
@@ -482,7 +482,7 @@ namespace MemoryIO
                     {
                         for (int j = 1; j < 10; j++)
                         {
-                            if (_wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Get_SMBUS, (byte)(Method_Index), InputValue, out OutputValue))
+                            if (_wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Get_SMBUS, Method_Index, InputValue, out OutputValue))
                             {
                                 status = Convert.ToInt32(OutputValue[1]);
                                 break;
@@ -507,7 +507,7 @@ namespace MemoryIO
                     int data1 = 0;
                     for (int j = 1; j < 10; j++)
                     {
-                        if (_wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Get_Data, (byte)Method_Index, InputValue, out OutputValue))
+                        if (_wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Get_Data, Method_Index, InputValue, out OutputValue))
                         {
                             data1 = Convert.ToInt32(OutputValue[1]);
                             break;
@@ -521,7 +521,7 @@ namespace MemoryIO
                     OutputValue = new byte[32];
                     try
                     {
-                        _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_Data, (byte)Method_Index, InputValue, out OutputValue);
+                        _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_Data, Method_Index, InputValue, out OutputValue);
                     }
                     catch (System.Exception)
                     {
@@ -540,7 +540,7 @@ namespace MemoryIO
                     {
                         for (int j = 1; j < 10; j++)
                         {
-                            if (_wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_SMBUS, (byte)(Method_Index), InputValue, out OutputValue))
+                            if (_wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_SMBUS, Method_Index, InputValue, out OutputValue))
                             {
                                 break;
                             }
@@ -555,7 +555,7 @@ namespace MemoryIO
                     OutputValue = new byte[32];
                     try
                     {
-                        _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_Data, (byte)Method_Index, InputValue, out OutputValue);
+                        _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_Data, Method_Index, InputValue, out OutputValue);
                     }
                     catch (System.Exception)
                     {
@@ -567,7 +567,7 @@ namespace MemoryIO
                     try
                     {
 
-                        _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_Data, (byte)Method_Index, InputValue, out OutputValue);
+                        _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_Data, Method_Index, InputValue, out OutputValue);
                     }
                     catch (System.Exception)
                     {
@@ -579,7 +579,7 @@ namespace MemoryIO
                     try
                     {
 
-                        _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_Data, (byte)Method_Index, InputValue, out OutputValue);
+                        _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_Data, Method_Index, InputValue, out OutputValue);
                     }
                     catch (System.Exception)
                     {
@@ -591,7 +591,7 @@ namespace MemoryIO
                     try
                     {
 
-                        _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_Data, (byte)Method_Index, InputValue, out OutputValue);
+                        _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_Data, Method_Index, InputValue, out OutputValue);
                     }
                     catch (System.Exception)
                     {
@@ -604,7 +604,7 @@ namespace MemoryIO
                     {
                         for (int j = 1; j < 10; j++)
                         {
-                            if (_wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_SMBUS, (byte)(Method_Index), InputValue, out OutputValue))
+                            if (_wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_SMBUS, Method_Index, InputValue, out OutputValue))
                             {
                                 break;
                             }
@@ -622,7 +622,7 @@ namespace MemoryIO
                     {
                         for (int j = 1; j < 10; j++)
                         {
-                            if (_wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_SMBUS, (byte)(Method_Index), InputValue, out OutputValue))
+                            if (_wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_SMBUS, Method_Index, InputValue, out OutputValue))
                             {
                                 break;
                             }
@@ -641,7 +641,7 @@ namespace MemoryIO
                     {
                         for (int j = 1; j < 10; j++)
                         {
-                            if (_wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Get_SMBUS, (byte)(Method_Index), InputValue, out OutputValue))
+                            if (_wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Get_SMBUS, Method_Index, InputValue, out OutputValue))
                             {
                                 status = Convert.ToInt32(OutputValue[1]);
                                 break;
@@ -681,7 +681,7 @@ namespace MemoryIO
                         {
                             for (int j = 1; j < 10; j++)
                             {
-                                if (_wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_SMBUS, (byte)(Method_Index), InputValue, out OutputValue))
+                                if (_wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_SMBUS, Method_Index, InputValue, out OutputValue))
                                 {
                                     break;
                                 }
@@ -695,7 +695,7 @@ namespace MemoryIO
                         OutputValue = new byte[32];
                         try
                         {
-                            _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_Data, (byte)Method_Index, InputValue, out OutputValue);
+                            _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_Data, Method_Index, InputValue, out OutputValue);
                         }
                         catch (System.Exception)
                         {
@@ -706,7 +706,7 @@ namespace MemoryIO
                         try
                         {
 
-                            _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_Data, (byte)Method_Index, InputValue, out OutputValue);
+                            _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_Data, Method_Index, InputValue, out OutputValue);
                         }
                         catch (System.Exception)
                         {
@@ -717,7 +717,7 @@ namespace MemoryIO
                         try
                         {
 
-                            _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_Data, (byte)Method_Index, InputValue, out OutputValue);
+                            _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_Data, Method_Index, InputValue, out OutputValue);
                         }
                         catch (System.Exception)
                         {
@@ -728,7 +728,7 @@ namespace MemoryIO
                         try
                         {
 
-                            _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_Data, (byte)Method_Index, InputValue, out OutputValue);
+                            _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_Data, Method_Index, InputValue, out OutputValue);
                         }
                         catch (System.Exception)
                         {
@@ -740,7 +740,7 @@ namespace MemoryIO
                         {
                             for (int j = 1; j < 10; j++)
                             {
-                                if (_wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_SMBUS, (byte)(Method_Index), InputValue, out OutputValue))
+                                if (_wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_SMBUS, Method_Index, InputValue, out OutputValue))
                                 {
                                     break;
                                 }
@@ -759,7 +759,7 @@ namespace MemoryIO
                         {
                             for (int j = 1; j < 10; j++)
                             {
-                                if (_wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_SMBUS, (byte)(Method_Index), InputValue, out OutputValue))
+                                if (_wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_SMBUS, Method_Index, InputValue, out OutputValue))
                                 {
                                     break;
                                 }
@@ -777,7 +777,7 @@ namespace MemoryIO
                         {
                             for (int j = 1; j < 10; j++)
                             {
-                                if (_wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Get_SMBUS, (byte)(Method_Index), InputValue, out OutputValue))
+                                if (_wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Get_SMBUS, Method_Index, InputValue, out OutputValue))
                                 {
                                     status = Convert.ToInt32(OutputValue[1]);
                                     break;
@@ -820,7 +820,7 @@ namespace MemoryIO
                                 // For these reads, success is judged by output byte 0 equal to 1,
                                 // not by the call's return value. If no attempt succeeds, the
                                 // byte is 0.
-                                _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Get_Data, (byte)Method_Index_PF1, InputValue_PF1, out OutputValue_PF1);
+                                _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Get_Data, Method_Index_PF1, InputValue_PF1, out OutputValue_PF1);
                                 if (OutputValue_PF1[0] == 1)
                                 {
                                     status = Convert.ToInt32(OutputValue_PF1[1]);
@@ -843,7 +843,7 @@ namespace MemoryIO
                         {
                             for (int j = 1; j < 10; j++)
                             {
-                                _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Get_Data, (byte)Method_Index_OPStage1, InputValue_OPStage1, out OutputValue_OPStage1);
+                                _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Get_Data, Method_Index_OPStage1, InputValue_OPStage1, out OutputValue_OPStage1);
                                 if (OutputValue_OPStage1[0] == 1)
                                 {
                                     status = Convert.ToInt32(OutputValue_OPStage1[1]);
@@ -866,7 +866,7 @@ namespace MemoryIO
                         {
                             for (int j = 1; j < 10; j++)
                             {
-                                _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Get_Data, (byte)Method_Index_PF2, InputValue_PF2, out OutputValue_PF2);
+                                _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Get_Data, Method_Index_PF2, InputValue_PF2, out OutputValue_PF2);
                                 if (OutputValue_PF2[0] == 1)
                                 {
                                     status = Convert.ToInt32(OutputValue_PF2[1]);
@@ -889,7 +889,7 @@ namespace MemoryIO
                         {
                             for (int j = 1; j < 10; j++)
                             {
-                                _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Get_Data, (byte)Method_Index_OPStage2, InputValue_OPStage2, out OutputValue_OPStage2);
+                                _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Get_Data, Method_Index_OPStage2, InputValue_OPStage2, out OutputValue_OPStage2);
                                 if (OutputValue_OPStage2[0] == 1)
                                 {
                                     status = Convert.ToInt32(OutputValue_OPStage2[1]);
@@ -911,7 +911,7 @@ namespace MemoryIO
                         data1 = 0;
                         for (int j = 1; j < 10; j++)
                         {
-                            if (_wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Get_Data, (byte)Method_Index, InputValue, out OutputValue))
+                            if (_wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Get_Data, Method_Index, InputValue, out OutputValue))
                             {
                                 data1 = Convert.ToInt32(OutputValue[1]);
                                 break;
@@ -927,7 +927,7 @@ namespace MemoryIO
                         OutputValue = new byte[32];
                         try
                         {
-                            _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_Data, (byte)Method_Index, InputValue, out OutputValue);
+                            _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_Data, Method_Index, InputValue, out OutputValue);
                         }
                         catch (System.Exception)
                         {
@@ -1042,39 +1042,39 @@ namespace MemoryIO
                 this.SetEC(EC_HIGH, EC_Ram_Address);
                 this.SetEC(EC_LOW, "5");
                 status = int.Parse(GetEC(EC_DATA, " "), System.Globalization.NumberStyles.AllowHexSpecifier);
-                int BBatterSecurityModeSetting_PF_Status_Byte1 = status;
+                int BatterySecurityModeSetting_PF_Status_Byte1 = status;
                 this.SetEC(EC_HIGH, EC_Ram_Address);
                 this.SetEC(EC_LOW, "4");
                 status = int.Parse(GetEC(EC_DATA, " "), System.Globalization.NumberStyles.AllowHexSpecifier);
-                int BBatterSecurityModeSetting_OP_Status_Byte1 = status;
+                int BatterySecurityModeSetting_OP_Status_Byte1 = status;
                 this.SetEC(EC_HIGH, EC_Ram_Address);
                 this.SetEC(EC_LOW, "7");
                 status = int.Parse(GetEC(EC_DATA, " "), System.Globalization.NumberStyles.AllowHexSpecifier);
-                int BBatterSecurityModeSetting_PF_Status_byte2 = status;
+                int BatterySecurityModeSetting_PF_Status_byte2 = status;
                 this.SetEC(EC_HIGH, EC_Ram_Address);
                 this.SetEC(EC_LOW, "6");
                 status = int.Parse(GetEC(EC_DATA, " "), System.Globalization.NumberStyles.AllowHexSpecifier);
-                int BBatterSecurityModeSetting_OP_Status_byte2 = status;
+                int BatterySecurityModeSetting_OP_Status_byte2 = status;
 
-                int[] BBatterSecurityModeSetting = { BBatterSecurityModeSetting_PF_Status_Byte1,
-                BBatterSecurityModeSetting_OP_Status_Byte1,
-                BBatterSecurityModeSetting_PF_Status_byte2,
-                BBatterSecurityModeSetting_OP_Status_byte2 };
+                int[] BatterySecurityModeSetting = { BatterySecurityModeSetting_PF_Status_Byte1,
+                BatterySecurityModeSetting_OP_Status_Byte1,
+                BatterySecurityModeSetting_PF_Status_byte2,
+                BatterySecurityModeSetting_OP_Status_byte2 };
 
                 this.SetEC(EC_HIGH, EC_Ram_Address);
                 this.SetEC(EC_LOW, "CF");
                 this.SetEC(EC_DATA, "0");
-                return BBatterSecurityModeSetting;
+                return BatterySecurityModeSetting;
             }
 
         }
 
         /// <summary>
         /// Port-only word read. It writes a different protocol value than
-        /// RunSMBusCommandAndGetDate, and the result is built from offsets 4 (low byte) and 5 (high
+        /// RunSMBusCommandAndGetData, and the result is built from offsets 4 (low byte) and 5 (high
         /// byte) in the same way. Returns 0 on a busy bus, a timeout or a bad status.
         /// </summary>
-        public UInt32 RunSMBusCommandAndGetSlaveDate(String byCommand)
+        public UInt32 RunSMBusCommandAndGetSlaveData(String byCommand)
         {
 
             this.SetEC(EC_HIGH, EC_Ram_Address);
@@ -1141,11 +1141,11 @@ namespace MemoryIO
 
         /// <summary>
         /// Reads a text field. On the WMI path, the whole 32-byte block is decoded with the system
-        /// ANSI code page and p2 is ignored. On the port path, p2 bytes are read from offset 4
-        /// upward. Returns "0" on a busy bus or a timeout, and "SMBUS error" when the WMI
+        /// ANSI code page and byteCount is ignored. On the port path, byteCount bytes are read from
+        /// offset 4 upward. Returns "0" on a busy bus or a timeout, and "SMBUS error" when the WMI
         /// completion status stays bad after three retries.
         /// </summary>
-        public String RunSMBusCommandAndGetDate(String p1, int p2)
+        public String RunSMBusCommandAndGetData(String byCommand, int byteCount)
         {
 
             int i = 0;
@@ -1166,7 +1166,7 @@ namespace MemoryIO
                     {
                         for (int j = 1; j < 10; j++)
                         {
-                            if (_wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Get_SMBUS, (byte)(Method_Index), InputValue, out OutputValue))
+                            if (_wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Get_SMBUS, Method_Index, InputValue, out OutputValue))
                             {
                                 status = Convert.ToUInt32(OutputValue[1]);
                                 break;
@@ -1183,14 +1183,14 @@ namespace MemoryIO
                     }
 
                     Method_Index = 0x02;
-                    byte data = Convert.ToByte(p1, 16);
+                    byte data = Convert.ToByte(byCommand, 16);
                     InputValue = new byte[2] { 0x16, data };
                     OutputValue = new byte[32];
                     try
                     {
                         for (int j = 1; j < 10; j++)
                         {
-                            if (_wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_SMBUS, (byte)(Method_Index), InputValue, out OutputValue))
+                            if (_wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_SMBUS, Method_Index, InputValue, out OutputValue))
                             {
                                 break;
                             }
@@ -1209,7 +1209,7 @@ namespace MemoryIO
                     {
                         for (int j = 1; j < 10; j++)
                         {
-                            if (_wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_SMBUS, (byte)(Method_Index), InputValue, out OutputValue))
+                            if (_wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_SMBUS, Method_Index, InputValue, out OutputValue))
                             {
                                 break;
                             }
@@ -1228,7 +1228,7 @@ namespace MemoryIO
                     {
                         for (int j = 1; j < 10; j++)
                         {
-                            if (_wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_SMBUS, (byte)(Method_Index), InputValue, out OutputValue))
+                            if (_wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_SMBUS, Method_Index, InputValue, out OutputValue))
                             {
                                 break;
                             }
@@ -1250,7 +1250,7 @@ namespace MemoryIO
                         OutputValue = new byte[32];
                         try
                         {
-                            if (_wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Get_SMBUS, (byte)(Method_Index), InputValue, out OutputValue))
+                            if (_wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Get_SMBUS, Method_Index, InputValue, out OutputValue))
                             {
                                 status = Convert.ToUInt32(OutputValue[1]);
 
@@ -1281,7 +1281,7 @@ namespace MemoryIO
                     {
                         for (int j = 1; j < 10; j++)
                         {
-                            if (_wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Get_SMBUS, (byte)(Method_Index), InputValue, out OutputValue))
+                            if (_wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Get_SMBUS, Method_Index, InputValue, out OutputValue))
                             {
                                 status = Convert.ToUInt32(OutputValue[1]);
                                 break;
@@ -1313,7 +1313,7 @@ namespace MemoryIO
                     {
                         for (int j = 1; j < 10; j++)
                         {
-                            if (_wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Get_SMBUS, (byte)(Method_Index), InputValue, out OutputValue))
+                            if (_wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Get_SMBUS, Method_Index, InputValue, out OutputValue))
                             {
                                 Array.Copy(OutputValue, 1, pData, 0, 16);
                                 break;
@@ -1331,7 +1331,7 @@ namespace MemoryIO
                     {
                         for (int j = 1; j < 10; j++)
                         {
-                            if (_wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Get_SMBUS, (byte)(Method_Index), InputValue, out OutputValue))
+                            if (_wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Get_SMBUS, Method_Index, InputValue, out OutputValue))
                             {
                                 Array.Copy(OutputValue, 1, pData, 16, 16);
                                 break;
@@ -1344,9 +1344,9 @@ namespace MemoryIO
 
                     // All 32 bytes are decoded, so unused trailing bytes come back as NUL
                     // characters in the string.
-                    string OEMDate = System.Text.Encoding.Default.GetString(pData);
-                    OEMDate = OEMDate.Trim();
-                    return OEMDate;
+                    string OEMData = System.Text.Encoding.Default.GetString(pData);
+                    OEMData = OEMData.Trim();
+                    return OEMData;
 
                 }
 
@@ -1365,7 +1365,7 @@ namespace MemoryIO
                 this.SetEC(EC_DATA, "16");
                 this.SetEC(EC_HIGH, EC_Ram_Address);
                 this.SetEC(EC_LOW, "3");
-                this.SetEC(EC_DATA, p1);
+                this.SetEC(EC_DATA, byCommand);
                 this.SetEC(EC_HIGH, EC_Ram_Address);
                 this.SetEC(EC_LOW, "24");
                 this.SetEC(EC_DATA, "2");
@@ -1406,7 +1406,7 @@ namespace MemoryIO
                 // decimal digit.
                 this.SetEC(EC_HIGH, EC_Ram_Address);
                 b = "";
-                for (int j = 1; j <= p2; j++)
+                for (int j = 1; j <= byteCount; j++)
                 {
                     if (j + 3 >= 10)
                     {
@@ -1435,7 +1435,7 @@ namespace MemoryIO
         /// Port-only version of the text read. Same layout as the port path above, with byte j at
         /// offset j + 3. Returns "0" on a busy bus, a timeout or a bad status.
         /// </summary>
-        public String RunSMBusCommandAndGetSlaveDate(String p1, int p2)
+        public String RunSMBusCommandAndGetSlaveData(String byCommand, int byteCount)
         {
 
             UInt32 status;
@@ -1455,13 +1455,13 @@ namespace MemoryIO
             this.SetEC(EC_DATA, "16");
             this.SetEC(EC_HIGH, EC_Ram_Address);
             this.SetEC(EC_LOW, "3");
-            this.SetEC(EC_DATA, p1);
+            this.SetEC(EC_DATA, byCommand);
             this.SetEC(EC_HIGH, EC_Ram_Address);
             this.SetEC(EC_LOW, "24");
             this.SetEC(EC_DATA, "2");
             this.SetEC(EC_HIGH, EC_Ram_Address);
             this.SetEC(EC_LOW, "0");
-            // This protocol value differs from the one in RunSMBusCommandAndGetDate(String, int).
+            // This protocol value differs from the one in RunSMBusCommandAndGetData(String, int).
             // The rest of the sequence and the checks are the same.
             this.SetEC(EC_DATA, "8b");
 
@@ -1495,7 +1495,7 @@ namespace MemoryIO
 
             b = "";
             this.SetEC(EC_HIGH, EC_Ram_Address);
-            for (int j = 1; j <= p2; j++)
+            for (int j = 1; j <= byteCount; j++)
             {
                 if (j + 3 >= 10)
                 {
