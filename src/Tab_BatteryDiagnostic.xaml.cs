@@ -42,7 +42,7 @@ namespace ZenraTix
             ux_bd_btn_stop_refresh.Click += new RoutedEventHandler(ux_bd_btn_stop_refresh_Click);
             ux_bd_btn_stop_refresh_cancel.Click += new RoutedEventHandler(ux_bd_btn_stop_refresh_cancel_Click);
 
-            // This must run before the timers are set up and before the b_Battery_exit test
+            // This must run before the timers are set up and before the b_Battery_exist test
             // further down. It is the call that decides whether a battery is present.
             CheckBatteryStatus();
 
@@ -115,14 +115,14 @@ namespace ZenraTix
                                     ux_bd_image_battery_red.Visibility = Visibility.Hidden;
                                     ux_bd_image_battery_yellow.Visibility = Visibility.Hidden;
                                     ux_bd_btn_start_refresh.IsEnabled = false;
-                                    b_Battery_exit = false;
+                                    b_Battery_exist = false;
                                     break;
                                 }
 
                         }
 
                     }
-                    catch {; }
+                    catch { }
 
 
                 });
@@ -136,7 +136,7 @@ namespace ZenraTix
                 {
                     try
                     {
-                        if (Convert.ToInt32(Forms.SystemInformation.PowerStatus.PowerLineStatus) == 0 && ux_bd_battery_refresh.Visibility == Visibility.Visible)
+                        if (Forms.SystemInformation.PowerStatus.PowerLineStatus == Forms.PowerLineStatus.Offline && ux_bd_battery_refresh.Visibility == Visibility.Visible)
                         {
                             WorkTimer_CheckConditions.Change(-1, -1);
                             ux_bd_remove_warning.Visibility = Visibility.Visible;
@@ -156,7 +156,7 @@ namespace ZenraTix
             // The health check and the periodic redraw start only when a battery was found.
             // Otherwise the tab starts in the removed state, so that a later insert event is able
             // to re-run detection.
-            if (b_Battery_exit)
+            if (b_Battery_exist)
             {
                 DetectBatteryHealthByRuleAndLog();
                 WorkTimer_Battery_Judgement.Change(TimeSpan.FromMilliseconds(0), TimeSpan.FromMilliseconds(10000));
@@ -173,14 +173,14 @@ namespace ZenraTix
         //add for check ACLine plug after battery remove @2019/12/13
         private void SystemEvents_PowerModeChanged_Tab(object sender, Microsoft.Win32.PowerModeChangedEventArgs e)
         {
-            // This handles power status changes. Charge status 128 (no system battery) or 255
-            // (unknown) is treated as a removed battery. bBatteryRemove makes each transition act
-            // only once, in either direction.
+            // This handles power status changes. Charge status NoSystemBattery or Unknown is
+            // treated as a removed battery. bBatteryRemove makes each transition act only once, in
+            // either direction.
             Forms.PowerStatus powerStatus = System.Windows.Forms.SystemInformation.PowerStatus;
             if (e.Mode == Microsoft.Win32.PowerModes.StatusChange)
             {
-                int batteryChargeStatus = Convert.ToInt32(powerStatus.BatteryChargeStatus);
-                if (batteryChargeStatus == 128 || batteryChargeStatus == 255)
+                Forms.BatteryChargeStatus batteryChargeStatus = powerStatus.BatteryChargeStatus;
+                if (batteryChargeStatus == Forms.BatteryChargeStatus.NoSystemBattery || batteryChargeStatus == Forms.BatteryChargeStatus.Unknown)
                 {
                     if (bBatteryRemove == false)
                     {
@@ -240,7 +240,7 @@ namespace ZenraTix
         /// This is true when a battery is present. It is set by CheckBatteryStatus and cleared when
         /// a judgement fails.
         /// </summary>
-        private bool b_Battery_exit = true;
+        private bool b_Battery_exist = true;
 
 
         public string[] RefreshStatus = {  "未実施",
@@ -294,9 +294,9 @@ namespace ZenraTix
 
         /// <summary>
         /// m_currentPowerSceme holds the scheme that was active before the refresh, so that it can
-        /// be restored afterwards. The starting value 6 is the BALANCED position in ECOModes.
+        /// be restored afterwards. It starts at BALANCED.
         /// </summary>
-        int m_currentPowerSceme = 6;
+        int m_currentPowerSceme = (int)ECOModes.BALANCED;
 
         /// <summary>
         /// The positions are compared with the integers returned by CECO.GetDefaultPowerScheme and
@@ -648,7 +648,7 @@ namespace ZenraTix
             // results. Without a battery it returns "Error".
             if (cycleCount == -1 || bJ_FC == -1 || batteryStatus_int == -1)
             {
-                if (b_Battery_exit == true)
+                if (b_Battery_exist == true)
                 {
                     bPFOccurs = true;
                     judgementResult = "使用不可 ";
@@ -781,9 +781,9 @@ namespace ZenraTix
             try
             {
                 m_currentPowerSceme = CECO.GetDefaultPowerScheme();
-                // 9 is MIVOLIX_UTILITY. If it is already active, the scheme is left as it is, but
-                // its value is still saved for restoring.
-                if (m_currentPowerSceme != 9)
+                // If MIVOLIX_UTILITY is already active, the scheme is left as it is, but its value
+                // is still saved for restoring.
+                if (m_currentPowerSceme != (int)ECOModes.MIVOLIX_UTILITY)
                 {
                     CECO.SetECOPowerScheme((CECO.EnumECOPS)ECOModes.MIVOLIX_UTILITY);
                 }
@@ -847,7 +847,7 @@ namespace ZenraTix
                                                 for (int j = 1; j < 10; j++)
                                                 {
                                                     byte[] out_data;
-                                                    bool bSucceed = _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Get_Data, (byte)buffGetData, buffSetData, out out_data);
+                                                    bool bSucceed = _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Get_Data, buffGetData, buffSetData, out out_data);
                                                     if (bSucceed)
                                                     {
                                                         int command = Convert.ToInt32(out_data[1]);
@@ -899,7 +899,7 @@ namespace ZenraTix
                                             {
                                                 for (int i = 1; i < 10; i++)
                                                 {
-                                                    bool bSucceed = _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_Data, (byte)wmiVariable11, buffSetData11, out var out_data11);
+                                                    bool bSucceed = _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_Data, wmiVariable11, buffSetData11, out var out_data11);
                                                     if (bSucceed)
                                                     {
                                                         break;
@@ -919,7 +919,7 @@ namespace ZenraTix
                                             {
                                                 for (int i = 1; i < 10; i++)
                                                 {
-                                                    bool bSucceed = _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_Data, (byte)wmiVariable12, buffSetData12, out var out_data12);
+                                                    bool bSucceed = _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_Data, wmiVariable12, buffSetData12, out var out_data12);
                                                     if (bSucceed)
                                                     {
                                                         break;
@@ -938,7 +938,7 @@ namespace ZenraTix
                                             {
                                                 for (int i = 1; i < 10; i++)
                                                 {
-                                                    bool bSucceed = _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_Data, (byte)wmiVariable13, buffSetData13, out var out_data13);
+                                                    bool bSucceed = _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_Data, wmiVariable13, buffSetData13, out var out_data13);
                                                     if (bSucceed)
                                                     {
                                                         break;
@@ -958,7 +958,7 @@ namespace ZenraTix
                                             {
                                                 for (int i = 1; i < 10; i++)
                                                 {
-                                                    bool bSucceed = _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_Data, (byte)wmiVariable14, buffSetData14, out var out_data14);
+                                                    bool bSucceed = _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_Data, wmiVariable14, buffSetData14, out var out_data14);
                                                     if (bSucceed)
                                                     {
                                                         break;
@@ -1029,9 +1029,8 @@ namespace ZenraTix
                                         startAnimation = true;
                                         DischargeBattery(false);
                                     }
-                                    // 0 is PowerLineStatus.Offline. The discharge bit is cleared
-                                    // again on each such tick.
-                                    if (Convert.ToInt32(Forms.SystemInformation.PowerStatus.PowerLineStatus) == 0)
+                                    // The discharge bit is cleared again on each tick off AC.
+                                    if (Forms.SystemInformation.PowerStatus.PowerLineStatus == Forms.PowerLineStatus.Offline)
                                     {
                                         DischargeBattery(false);
                                         System.Threading.Thread.Sleep(100);
@@ -1087,7 +1086,7 @@ namespace ZenraTix
                                         DischargeBattery(false);
                                         System.Threading.Thread.Sleep(100);
                                     }
-                                    if (Convert.ToInt32(Forms.SystemInformation.PowerStatus.PowerLineStatus) == 0)
+                                    if (Forms.SystemInformation.PowerStatus.PowerLineStatus == Forms.PowerLineStatus.Offline)
                                     {
                                         DischargeBattery(false);
                                         System.Threading.Thread.Sleep(100);
@@ -1154,7 +1153,7 @@ namespace ZenraTix
                                             for (int j = 1; j < 10; j++)
                                             {
                                                 byte[] out_data;
-                                                bool bSucceed = _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Get_Data, (byte)buffGetData, buffSetData, out out_data);
+                                                bool bSucceed = _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Get_Data, buffGetData, buffSetData, out out_data);
                                                 if (bSucceed)
                                                 {
                                                     int command = Convert.ToInt32(out_data[1]);
@@ -1201,7 +1200,7 @@ namespace ZenraTix
                                             {
                                                 for (int i = 1; i < 10; i++)
                                                 {
-                                                    bool bSucceed = _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_Data, (byte)wmiVariable11, buffSetData11, out var out_data11);
+                                                    bool bSucceed = _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_Data, wmiVariable11, buffSetData11, out var out_data11);
                                                     if (bSucceed)
                                                     {
                                                         break;
@@ -1221,7 +1220,7 @@ namespace ZenraTix
                                             {
                                                 for (int i = 1; i < 10; i++)
                                                 {
-                                                    bool bSucceed = _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_Data, (byte)wmiVariable12, buffSetData12, out var out_data12);
+                                                    bool bSucceed = _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_Data, wmiVariable12, buffSetData12, out var out_data12);
                                                     if (bSucceed)
                                                     {
                                                         break;
@@ -1241,7 +1240,7 @@ namespace ZenraTix
                                             {
                                                 for (int i = 1; i < 10; i++)
                                                 {
-                                                    bool bSucceed = _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_Data, (byte)wmiVariable13, buffSetData13, out var out_data13);
+                                                    bool bSucceed = _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_Data, wmiVariable13, buffSetData13, out var out_data13);
                                                     if (bSucceed)
                                                     {
                                                         break;
@@ -1282,7 +1281,7 @@ namespace ZenraTix
                                             {
                                                 for (int i = 1; i < 10; i++)
                                                 {
-                                                    bool bSucceed = _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_Data, (byte)wmiVariable11, buffSetData11, out var out_data11);
+                                                    bool bSucceed = _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_Data, wmiVariable11, buffSetData11, out var out_data11);
                                                     if (bSucceed)
                                                     {
                                                         break;
@@ -1302,7 +1301,7 @@ namespace ZenraTix
                                             {
                                                 for (int i = 1; i < 10; i++)
                                                 {
-                                                    bool bSucceed = _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_Data, (byte)wmiVariable12, buffSetData12, out var out_data12);
+                                                    bool bSucceed = _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_Data, wmiVariable12, buffSetData12, out var out_data12);
                                                     if (bSucceed)
                                                     {
                                                         break;
@@ -1322,7 +1321,7 @@ namespace ZenraTix
                                             {
                                                 for (int i = 1; i < 10; i++)
                                                 {
-                                                    bool bSucceed = _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_Data, (byte)wmiVariable13, buffSetData13, out var out_data13);
+                                                    bool bSucceed = _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_Data, wmiVariable13, buffSetData13, out var out_data13);
                                                     if (bSucceed)
                                                     {
                                                         break;
@@ -1360,7 +1359,7 @@ namespace ZenraTix
                                         {
                                             for (int i = 1; i < 10; i++)
                                             {
-                                                bool bSucceed = _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_Data, (byte)wmiVariable14, buffSetData14, out var out_data14);
+                                                bool bSucceed = _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_Data, wmiVariable14, buffSetData14, out var out_data14);
                                                 if (bSucceed)
                                                 {
                                                     break;
@@ -1380,8 +1379,7 @@ namespace ZenraTix
 
                                     // The saved scheme is restored. The utility scheme itself, and
                                     // any value not listed, maps back to BALANCED.
-                                    int m_currentPowerScemeEx = m_currentPowerSceme;
-                                    switch (m_currentPowerScemeEx)
+                                    switch (m_currentPowerSceme)
                                     {
                                         case (int)ECOModes.ECO_GAMMING:
                                             CECO.SetECOPowerScheme(CECO.EnumECOPS.ECO_GAMMING);
@@ -1563,7 +1561,7 @@ namespace ZenraTix
                     for (int j = 1; j < 10; j++)
                     {
                         byte[] out_data;
-                        bool bSucceed = _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Get_Data, (byte)buffGetData, buffSetData, out out_data);
+                        bool bSucceed = _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Get_Data, buffGetData, buffSetData, out out_data);
                         if (bSucceed)
                         {
                             int command = Convert.ToInt32(out_data[1]);
@@ -1609,7 +1607,7 @@ namespace ZenraTix
                     {
                         for (int i = 1; i < 10; i++)
                         {
-                            bool bSucceed = _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_Data, (byte)wmiVariable11, buffSetData, out var out_data11);
+                            bool bSucceed = _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_Data, wmiVariable11, buffSetData, out var out_data11);
                             if (bSucceed)
                             {
                                 break;
@@ -1629,7 +1627,7 @@ namespace ZenraTix
                     {
                         for (int i = 1; i < 10; i++)
                         {
-                            bool bSucceed = _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_Data, (byte)wmiVariable12, buffSetData, out var out_data12);
+                            bool bSucceed = _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_Data, wmiVariable12, buffSetData, out var out_data12);
                             if (bSucceed)
                             {
                                 break;
@@ -1649,7 +1647,7 @@ namespace ZenraTix
                     {
                         for (int i = 1; i < 10; i++)
                         {
-                            bool bSucceed = _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_Data, (byte)wmiVariable13, buffSetData, out var out_data13);
+                            bool bSucceed = _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_Data, wmiVariable13, buffSetData, out var out_data13);
                             if (bSucceed)
                             {
                                 break;
@@ -1692,7 +1690,7 @@ namespace ZenraTix
                     {
                         for (int i = 1; i < 10; i++)
                         {
-                            bool bSucceed = _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_Data, (byte)wmiVariable11, buffSetData, out var out_data11);
+                            bool bSucceed = _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_Data, wmiVariable11, buffSetData, out var out_data11);
                             if (bSucceed)
                             {
                                 break;
@@ -1711,7 +1709,7 @@ namespace ZenraTix
                     {
                         for (int i = 1; i < 10; i++)
                         {
-                            bool bSucceed = _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_Data, (byte)wmiVariable12, buffSetData, out var out_data12);
+                            bool bSucceed = _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_Data, wmiVariable12, buffSetData, out var out_data12);
                             if (bSucceed)
                             {
                                 break;
@@ -1730,7 +1728,7 @@ namespace ZenraTix
                     {
                         for (int i = 1; i < 10; i++)
                         {
-                            bool bSucceed = _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_Data, (byte)wmiVariable13, buffSetData, out var out_data13);
+                            bool bSucceed = _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_Data, wmiVariable13, buffSetData, out var out_data13);
                             if (bSucceed)
                             {
                                 break;
@@ -1769,7 +1767,7 @@ namespace ZenraTix
                 {
                     for (int i = 1; i < 10; i++)
                     {
-                        bool bSucceed = _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_Data, (byte)wmiVariable1, buffSetData1, out var out_data1);
+                        bool bSucceed = _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_Data, wmiVariable1, buffSetData1, out var out_data1);
                         if (bSucceed)
                         {
                             break;
@@ -1809,15 +1807,15 @@ namespace ZenraTix
 
 
         /// <summary>
-        /// This maps step numbers 1–5 to their storyboard and image. p2 chooses between start and
-        /// stop. Any other step number does nothing.
+        /// This maps step numbers 1–5 to their storyboard and image. start chooses between start
+        /// and stop. Any other step number does nothing.
         /// </summary>
-        private void RunAnimation(int p1, bool p2)
+        private void RunAnimation(int step, bool start)
         {
-            switch (p1)
+            switch (step)
             {
                 case 1:
-                    if (p2 == true)
+                    if (start == true)
                     {
                         RunBatteryRefreshAnimation(storyboard_refresh_image_discharge_step1, ux_bd_refresh_image_discharge_step1, "ux_bd_refresh_image_discharge_step1", true);
                     }
@@ -1828,7 +1826,7 @@ namespace ZenraTix
                     break;
 
                 case 2:
-                    if (p2 == true)
+                    if (start == true)
                     {
                         RunBatteryRefreshAnimation(storyboard_refresh_image_charge_step2, ux_bd_refresh_image_charge_step2, "ux_bd_refresh_image_charge_step2", true);
                     }
@@ -1839,7 +1837,7 @@ namespace ZenraTix
                     break;
 
                 case 3:
-                    if (p2 == true)
+                    if (start == true)
                     {
                         RunBatteryRefreshAnimation(storyboard_refresh_image_discharge_step3, ux_bd_refresh_image_discharge_step3, "ux_bd_refresh_image_discharge_step3", true);
                     }
@@ -1850,7 +1848,7 @@ namespace ZenraTix
                     break;
 
                 case 4:
-                    if (p2 == true)
+                    if (start == true)
                     {
                         RunBatteryRefreshAnimation(storyboard_refresh_image_charge_step4, ux_bd_refresh_image_charge_step4, "ux_bd_refresh_image_charge_step4", true);
                     }
@@ -1861,7 +1859,7 @@ namespace ZenraTix
                     break;
 
                 case 5:
-                    if (p2 == true)
+                    if (start == true)
                     {
                         RunBatteryRefreshAnimation(storyboard_refresh_image_complete_step5, ux_bd_refresh_image_complete_step5, "ux_bd_refresh_image_complete_step5", true);
                     }
@@ -1875,11 +1873,11 @@ namespace ZenraTix
         }
 
         /// <summary>
-        /// This sets (p = true) or clears bit 0 of controller byte BF over WMI, or CF through the
-        /// EC RAM window, and leaves the other bits as read. If the read fails, the starting value
-        /// is 0xFF, which is then masked.
+        /// This sets (discharge = true) or clears bit 0 of controller byte BF over WMI, or CF
+        /// through the EC RAM window, and leaves the other bits as read. If the read fails, the
+        /// starting value is 0xFF, which is then masked.
         /// </summary>
-        public void DischargeBattery(bool p)
+        public void DischargeBattery(bool discharge)
         {
             uint value = 0xFF;
             if (bSupportWMI20)
@@ -1891,7 +1889,7 @@ namespace ZenraTix
                     byte[] out_data = null;
                     for (int j = 1; j < 10; j++)
                     {
-                        bool bSucceed = _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Get_Data, (byte)buffGetData, buffSetData, out out_data);
+                        bool bSucceed = _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Get_Data, buffGetData, buffSetData, out out_data);
                         if (bSucceed)
                         {
                             value = Convert.ToUInt32(out_data[1]);
@@ -1912,7 +1910,7 @@ namespace ZenraTix
                 value = uint.Parse(m_MemIO_t.GetEC(m_MemIO_t.EC_DATA, " "), System.Globalization.NumberStyles.HexNumber);
             }
 
-            if (p == true)
+            if (discharge == true)
             {
                 value = value | 0x01;
             }
@@ -1932,7 +1930,7 @@ namespace ZenraTix
                 {
                     for (int i = 1; i < 10; i++)
                     {
-                        bool bSucceed = _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_Data, (byte)wmiVariable, buffSetData, out var out_data);
+                        bool bSucceed = _wmiAcpiLib.ExecuteWmiMethod(WmiAcpiLib2.Methods.Set_Data, wmiVariable, buffSetData, out var out_data);
                         if (bSucceed)
                         {
                             break;
@@ -1956,14 +1954,14 @@ namespace ZenraTix
             switch (p)
             {
                 case 1:
-                    if (Convert.ToInt32(powerStatus.BatteryChargeStatus) == 128)//128
+                    if (powerStatus.BatteryChargeStatus == Forms.BatteryChargeStatus.NoSystemBattery)
                     {
                         remove = true;
                     }
                     break;
 
                 case 2:
-                    if (Convert.ToInt32(powerStatus.PowerLineStatus) == 0)
+                    if (powerStatus.PowerLineStatus == Forms.PowerLineStatus.Offline)
                     {
                         remove = true;
                     }
@@ -1984,8 +1982,7 @@ namespace ZenraTix
         /// </summary>
         private void RunBatteryRefreshAnimation(Storyboard storyboard, Image image, string name, bool runAnimation)
         {
-            TimeSpan duration = new TimeSpan();
-            duration = TimeSpan.FromMilliseconds(500);
+            TimeSpan duration = TimeSpan.FromMilliseconds(500);
 
             #region original
 
@@ -2058,14 +2055,14 @@ namespace ZenraTix
         #region Checking Function
 
         /// <summary>
-        /// Charge status 128 (no system battery) or 255 (unknown) means no battery. In that case
-        /// refresh is disabled and false is returned. Otherwise the last refresh status is shown,
-        /// with the date added when the status is "完了".
+        /// Charge status NoSystemBattery or Unknown means no battery. In that case refresh is
+        /// disabled and false is returned. Otherwise the last refresh status is shown, with the
+        /// date added when the status is "完了".
         /// </summary>
         private bool CheckBatteryStatus()
         {
-            int batteryChargeStatus = Convert.ToInt32(Forms.SystemInformation.PowerStatus.BatteryChargeStatus);
-            if (batteryChargeStatus == 128 || batteryChargeStatus == 255)//128
+            Forms.BatteryChargeStatus batteryChargeStatus = Forms.SystemInformation.PowerStatus.BatteryChargeStatus;
+            if (batteryChargeStatus == Forms.BatteryChargeStatus.NoSystemBattery || batteryChargeStatus == Forms.BatteryChargeStatus.Unknown)
             {
                 ux_bd_txt_show_battery_refresh_status.Text = "実行不可";
                 ux_bd_txt_battery_status.Text = "バッテリー無し";
@@ -2076,7 +2073,7 @@ namespace ZenraTix
                 ux_bd_image_battery_red.Visibility = Visibility.Hidden;
                 ux_bd_image_battery_yellow.Visibility = Visibility.Hidden;
                 ux_bd_btn_start_refresh.IsEnabled = false;
-                b_Battery_exit = false;
+                b_Battery_exist = false;
             }
             else
             {
@@ -2085,9 +2082,9 @@ namespace ZenraTix
                 {
                     ux_bd_txt_show_battery_refresh_status.Text = "前回リフレッシュ日: " + Properties.Settings.Default.Tab_BD_Last_Refresh_Date.ToString("yyyyMMdd HH:mm:ss", new CultureInfo("en-US"));
                 }
-                b_Battery_exit = true;
+                b_Battery_exist = true;
             }
-            return b_Battery_exit;
+            return b_Battery_exist;
 
         }
 
