@@ -57,13 +57,13 @@ namespace ZenraTix
             uxStartLevel.uxValueTextBox.TextChanged += uxValueTextBox_TextChanged;
             uxStopLevel.uxValueTextBox.TextChanged += uxValueTextBox_TextChanged;
 
-            // level up button
-            uxStopLevel.uxUPBtn.Click += UxUPBtn_Click1;
-            uxStopLevel.uxDownBtn.Click += UxUPBtn_Click1;
+            // stop level buttons
+            uxStopLevel.uxUPBtn.Click += UxStopLevelBtn_Click;
+            uxStopLevel.uxDownBtn.Click += UxStopLevelBtn_Click;
 
-            // level down Button
-            uxStartLevel.uxUPBtn.Click += UxUPBtn_Click2;
-            uxStartLevel.uxDownBtn.Click += UxUPBtn_Click2;
+            // start level buttons
+            uxStartLevel.uxUPBtn.Click += UxStartLevelBtn_Click;
+            uxStartLevel.uxDownBtn.Click += UxStartLevelBtn_Click;
 
             // Runs after the handlers are attached, but uxValueTextBox_TextChanged raises nothing
             // until IsLoaded, so loading saved values does not report a change.
@@ -81,7 +81,7 @@ namespace ZenraTix
             int stop_level = uxStopLevel.LevalValue;
             String ec_value = null;
             int ec_ret_val = 0;
-            byte[] values = new byte[1] { (byte)0x00 };
+            byte[] values = new byte[1] { 0x00 };
             String hexString;
             UInt32 uint_val;
 
@@ -89,7 +89,7 @@ namespace ZenraTix
             {
                 try
                 {
-                    byte ucDataIndex0 = (byte)0xF9;
+                    byte ucDataIndex0 = 0xF9;
                     byte[] aBuffer0 = new byte[1];
                     try
                     {
@@ -102,14 +102,13 @@ namespace ZenraTix
                             {
                                 // The register value is taken from OutputData[1], not
                                 // OutputData[0].
-                                uint tmpUInt = Convert.ToUInt32(OutputData[1]);
-                                ec_value = tmpUInt.ToString("X");
+                                ec_value = OutputData[1].ToString("X");
                                 break;
                             }
                         }
                     }catch { }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     ec_value = "";
                 }
@@ -151,9 +150,9 @@ namespace ZenraTix
                     // write.
                     System.Threading.Thread.Sleep(50);
 
-                    byte ucDataIndex0 = (byte)0xF9;
+                    byte ucDataIndex0 = 0xF9;
                     byte[] aBuffer0 = new byte[1];
-                    aBuffer0[0] = (byte)Convert.ToByte(ec_ret_val);
+                    aBuffer0[0] = Convert.ToByte(ec_ret_val);
                     try
                     {
                         for (int i = 1; i < 10; i++)
@@ -171,12 +170,12 @@ namespace ZenraTix
 
                     try
                     {
-                        ucDataIndex0 = (byte)0xF0;
+                        ucDataIndex0 = 0xF0;
                         aBuffer0 = new byte[1];
                         // The level is formatted as hex and parsed back, so the byte written
                         // equals the integer level; 80 becomes "50" and then 0x50.
                         uint_val = UInt32.Parse(hexString, System.Globalization.NumberStyles.HexNumber, System.Globalization.CultureInfo.InvariantCulture);
-                        aBuffer0[0] = (byte)Convert.ToByte(uint_val);
+                        aBuffer0[0] = Convert.ToByte(uint_val);
                         for (int i = 1; i < 10; i++)
                         {
                             byte[] OutputData;
@@ -191,10 +190,10 @@ namespace ZenraTix
 
                     try
                     {
-                        ucDataIndex0 = (byte)0xF1;
+                        ucDataIndex0 = 0xF1;
                         aBuffer0 = new byte[1];
                         uint_val = UInt32.Parse(hexString1, System.Globalization.NumberStyles.HexNumber, System.Globalization.CultureInfo.InvariantCulture);
-                        aBuffer0[0] = (byte)Convert.ToByte(uint_val);
+                        aBuffer0[0] = Convert.ToByte(uint_val);
                         for (int i = 1; i < 10; i++)
                         {
                             byte[] OutputData;
@@ -236,9 +235,9 @@ namespace ZenraTix
                 if (bSupportWMI20)
                 {
                     System.Threading.Thread.Sleep(50);
-                    byte ucDataIndex0 = (byte)0xF9;
+                    byte ucDataIndex0 = 0xF9;
                     byte[] aBuffer0 = new byte[1];
-                    aBuffer0[0] = (byte)Convert.ToByte(ec_ret_val);
+                    aBuffer0[0] = Convert.ToByte(ec_ret_val);
                     try
                     {
                         for (int i = 1; i < 10; i++)
@@ -256,12 +255,12 @@ namespace ZenraTix
 
                     try
                     {
-                        ucDataIndex0 = (byte)0xF0;
+                        ucDataIndex0 = 0xF0;
                         aBuffer0 = new byte[1];
                         uint_val = UInt32.Parse(hexString, System.Globalization.NumberStyles.HexNumber, System.Globalization.CultureInfo.InvariantCulture);
                         // Convert.ToByte throws for levels above 255; the empty catch skips that
                         // write and moves on to the next register.
-                        aBuffer0[0] = (byte)Convert.ToByte(uint_val);
+                        aBuffer0[0] = Convert.ToByte(uint_val);
                         for (int i = 1; i < 10; i++)
                         {
                             byte[] OutputData;
@@ -275,10 +274,10 @@ namespace ZenraTix
 
                     try
                     {
-                        ucDataIndex0 = (byte)0xF1;
+                        ucDataIndex0 = 0xF1;
                         aBuffer0 = new byte[1];
                         uint_val = UInt32.Parse(hexString1, System.Globalization.NumberStyles.HexNumber, System.Globalization.CultureInfo.InvariantCulture);
-                        aBuffer0[0] = (byte)Convert.ToByte(uint_val);
+                        aBuffer0[0] = Convert.ToByte(uint_val);
                         for (int i = 1; i < 10; i++)
                         {
                             byte[] OutputData;
@@ -312,7 +311,7 @@ namespace ZenraTix
         /// Handles both start-level buttons; it only reports a change and does not alter the stop
         /// level.
         /// </summary>
-        private void UxUPBtn_Click2(object sender, RoutedEventArgs e)
+        private void UxStartLevelBtn_Click(object sender, RoutedEventArgs e)
         {
             RoutedEventArgs newEventArgs = new RoutedEventArgs();
             newEventArgs.RoutedEvent = ChangeValueEvent;
@@ -323,7 +322,7 @@ namespace ZenraTix
         /// Handles both stop-level buttons. After a change is reported, the start level is moved to
         /// 10 below the new stop level and its maximum is updated.
         /// </summary>
-        private void UxUPBtn_Click1(object sender, RoutedEventArgs e)
+        private void UxStopLevelBtn_Click(object sender, RoutedEventArgs e)
         {
             RoutedEventArgs newEventArgs = new RoutedEventArgs();
             newEventArgs.RoutedEvent = ChangeValueEvent;
