@@ -20,8 +20,6 @@ namespace ZenraTix
 				var assembly = Assembly.GetEntryAssembly();
 				var resourceName = string.Format("{0}.Dll.{1}.dll", assembly.EntryPoint.DeclaringType.Namespace, new AssemblyName(args.Name).Name);
 
-				var resourceNames = Assembly.GetExecutingAssembly().GetManifestResourceNames();
-
 				try
 				{
 					using (var stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName))
