@@ -36,7 +36,7 @@ namespace ZenraTix
         static List<double> week = new List<double>();
         static List<double> month = new List<double>();
 
-        static DateTime latestHireDate = DateTime.Today;
+        static DateTime loadedDate = DateTime.Today;
 
         public static  string m_sProfileFullPath = Environment.GetFolderPath(Environment.SpecialFolder.Personal)+ "\\MIVOLIX DIRECT";
 
@@ -336,18 +336,18 @@ namespace ZenraTix
             hours.Clear();
             week.Clear();
             month.Clear();
-            latestHireDate = setDateTime;
+            loadedDate = setDateTime;
             DateTimeFormatInfo dfi = DateTimeFormatInfo.CurrentInfo;
             System.Globalization.Calendar cal = dfi.Calendar;
-            var weekIndex = cal.GetWeekOfYear(latestHireDate, dfi.CalendarWeekRule, dfi.FirstDayOfWeek);
+            var weekIndex = cal.GetWeekOfYear(loadedDate, dfi.CalendarWeekRule, dfi.FirstDayOfWeek);
 
             // The hour comes from the clock, while the week and month slots come from setDateTime.
             // Passing a date other than today mixes the two.
             currentHour = DateTime.Now.Hour;
             // DayOfWeek formatted with "d" gives 0 for Sunday through 6 for Saturday, which is the
             // slot index in week.
-            currentWeek = int.Parse(latestHireDate.DayOfWeek.ToString("d"));
-            currentMonth = latestHireDate.Day - 1;
+            currentWeek = int.Parse(loadedDate.DayOfWeek.ToString("d"));
+            currentMonth = loadedDate.Day - 1;
 
             if (!Directory.Exists(m_sProfileFullPath))
             {
@@ -368,30 +368,30 @@ namespace ZenraTix
 
             // Dates and values are stored and parsed in the invariant culture, so a change of the
             // user's regional format still reads the file.
-            var day = root.Descendants("Information").Where(target => latestHireDate.ToShortDateString() == DateTime.Parse(target.Attribute("Date").Value, CultureInfo.InvariantCulture).ToShortDateString())
+            var day = root.Descendants("Information").Where(target => loadedDate.ToShortDateString() == DateTime.Parse(target.Attribute("Date").Value, CultureInfo.InvariantCulture).ToShortDateString())
                       .Descendants("Detal").OrderBy(target => int.Parse(target.Attribute("Houre").Value));   //LiNQ查詢
 
 
-            int iTemporary = 0;
+            int iSlot = 0;
             foreach (var detal in day)
             {
                // This fills zero-valued hours up to the stored hour. Missing hours become zero, so
                // the list always ends with exactly 24 entries. Duplicate hours each add an entry
                // and shift the later ones.
-               while (iTemporary != int.Parse(detal.Attribute("Houre").Value) && iTemporary < 24)
+               while (iSlot != int.Parse(detal.Attribute("Houre").Value) && iSlot < 24)
                {
                     hours.Add(0);
-                    iTemporary++;
+                    iSlot++;
                 }
 
-                if (iTemporary > 23)
+                if (iSlot > 23)
                     break;
 
                 hours.Add(double.Parse(detal.Attribute("PowerValue").Value, CultureInfo.InvariantCulture));
-                iTemporary++;
+                iSlot++;
             }
 
-            for (int i = iTemporary; i < 24; i++)
+            for (int i = iSlot; i < 24; i++)
             {
                 hours.Add(0);
             }
@@ -399,7 +399,7 @@ namespace ZenraTix
 
             // A day belongs to a week through the culture's calendar rule and first day of week,
             // in the same year, as the month query below also checks.
-            var weekinform = from target in root.Descendants("Information").Where(target => latestHireDate.Year == DateTime.Parse(target.Attribute("Date").Value, CultureInfo.InvariantCulture).Year && weekIndex == cal.GetWeekOfYear(DateTime.Parse(target.Attribute("Date").Value, CultureInfo.InvariantCulture), dfi.CalendarWeekRule, dfi.FirstDayOfWeek)).OrderBy(target => target.Attribute("Date").Value)
+            var weekinform = from target in root.Descendants("Information").Where(target => loadedDate.Year == DateTime.Parse(target.Attribute("Date").Value, CultureInfo.InvariantCulture).Year && weekIndex == cal.GetWeekOfYear(DateTime.Parse(target.Attribute("Date").Value, CultureInfo.InvariantCulture), dfi.CalendarWeekRule, dfi.FirstDayOfWeek)).OrderBy(target => target.Attribute("Date").Value)
                       select target;   //LiNQ查詢
 
 
@@ -407,7 +407,7 @@ namespace ZenraTix
             foreach (var data in weekinform)
             {
                 double _count = 0;
-                foreach (var detal in data.Descendants("Detal").Select(target=>target))
+                foreach (var detal in data.Descendants("Detal"))
                 {
                    _count += double.Parse(detal.Attribute("PowerValue").Value, CultureInfo.InvariantCulture);
                 }
@@ -423,23 +423,23 @@ namespace ZenraTix
                             orderby g.Key.DayOfWeek
                             select new { Power = g.Sum(num => double.Parse(num.Attribute("Power").Value, CultureInfo.InvariantCulture)), week = g.Key.DayOfWeek.ToString("d") };
 
-            iTemporary = 0;
+            iSlot = 0;
             foreach (var detal in GroupWeek)
             {
-                while (iTemporary != int.Parse(detal.week) && iTemporary < 7)
+                while (iSlot != int.Parse(detal.week) && iSlot < 7)
                 {
                     week.Add(0);
-                    iTemporary++;
+                    iSlot++;
                 }
 
-                if (iTemporary > 7)
+                if (iSlot > 7)
                     break;
 
                 week.Add(detal.Power);
-                iTemporary++;
+                iSlot++;
             }
 
-            for (int i = iTemporary; i < 7; i++)
+            for (int i = iSlot; i < 7; i++)
             {
                 week.Add(0);
             }
@@ -456,7 +456,7 @@ namespace ZenraTix
             foreach (var data in monthData)
             {
                 double _count = 0;
-                foreach (var detal in data.Descendants("Detal").Select(target => target))
+                foreach (var detal in data.Descendants("Detal"))
                 {
                     _count += double.Parse(detal.Attribute("PowerValue").Value, CultureInfo.InvariantCulture);
                 }
@@ -472,24 +472,24 @@ namespace ZenraTix
 
             // The month list is always padded to 31 entries, whatever the month's length. The
             // entries beyond the month are hidden when the chart is drawn.
-            iTemporary = 0;
+            iSlot = 0;
             int iMax = 31;
             foreach (var detal in monthGroup)
             {
-                while (iTemporary != detal.day - 1 && iTemporary < iMax)
+                while (iSlot != detal.day - 1 && iSlot < iMax)
                 {
                     month.Add(0);
-                    iTemporary++;
+                    iSlot++;
                 }
 
-                if (iTemporary > iMax)
+                if (iSlot > iMax)
                     break;
 
                 month.Add(detal.Power);
-                iTemporary++;
+                iSlot++;
             }
 
-            for (int i = iTemporary; i < iMax; i++)
+            for (int i = iSlot; i < iMax; i++)
             {
                 month.Add(0);
             }

@@ -134,7 +134,7 @@ namespace ZenraTix {
             // Time left to the next five-minute mark on the clock, so saves land on :00, :05, :10
             // and so on. At 10:07:20 this is (5-2)*60-20 = 160 s = 160000 ms. Exactly on a mark it
             // gives a full 300 s.
-            this.AlarmClock.Interval = (int)(((5 - System.DateTime.Now.Minute % 5) * 60 - System.DateTime.Now.Second) * 1000);
+            this.AlarmClock.Interval = ((5 - System.DateTime.Now.Minute % 5) * 60 - System.DateTime.Now.Second) * 1000;
             this.AlarmClock.Elapsed += this.AlarmClock_Elapsed;
             this.Loaded += this.Tab_PowerPlan_Loaded;
 
@@ -150,7 +150,7 @@ namespace ZenraTix {
         {
             // The stored figures are loaded again for the new current date.
             SettingPowerPlan.Load(DateTime.Today);
-            this.AlarmClock.Interval = (int)(((5 - System.DateTime.Now.Minute % 5) * 60 - System.DateTime.Now.Second) * 1000);
+            this.AlarmClock.Interval = ((5 - System.DateTime.Now.Minute % 5) * 60 - System.DateTime.Now.Second) * 1000;
             // Turning the timer off and on makes the new interval count from now, not from the
             // time set before the clock change.
             this.AlarmClock.Enabled = false;
@@ -243,7 +243,7 @@ namespace ZenraTix {
             // the saves stay on the five-minute marks. Turning the timer off and on again starts
             // the new interval from now.
             this.AlarmClock.Enabled = false;
-            this.AlarmClock.Interval = (int)(((5 - System.DateTime.Now.Minute % 5) * 60 - System.DateTime.Now.Second) * 1000);
+            this.AlarmClock.Interval = ((5 - System.DateTime.Now.Minute % 5) * 60 - System.DateTime.Now.Second) * 1000;
             this.AlarmClock.Enabled = true;
             SettingPowerPlan.SavePowerPlan();
             // This only fires if a tick lands inside minute 00:00. That is the tick the
@@ -253,10 +253,10 @@ namespace ZenraTix {
                 // Called from the timer thread, so the title and control changes are sent to the
                 // UI thread.
                 this.Dispatcher.Invoke(
-                    (Action)(() =>
+                    () =>
                     {
                         this.reSetTitle();
-                    }));
+                    });
             }
         }
 
@@ -282,7 +282,7 @@ namespace ZenraTix {
                 SettingPowerPlan.resetWeek();
             }
 
-            //This Mohth
+            //This Month
             this.month28.Visibility = Visibility.Hidden;
             this.month29.Visibility = Visibility.Hidden;
             this.month30.Visibility = Visibility.Hidden;
@@ -323,7 +323,7 @@ namespace ZenraTix {
             //This week
             this.uxWeekDay.Text = getWeekTitle();
 
-            //This Mohth
+            //This Month
             this.month28.Visibility = Visibility.Hidden;
             this.month29.Visibility = Visibility.Hidden;
             this.month30.Visibility = Visibility.Hidden;
@@ -373,9 +373,9 @@ namespace ZenraTix {
         private static DateTime getWeekUpOfDate(DateTime dt, DayOfWeek weekday, int Number = 0)
         {
             int dayOfWeek = (int)weekday;
-            int Of = (int)dt.DayOfWeek;
-            if (Of != dayOfWeek)
-                return dt.AddDays(7 * Number - Of + dayOfWeek);
+            int currentDayOfWeek = (int)dt.DayOfWeek;
+            if (currentDayOfWeek != dayOfWeek)
+                return dt.AddDays(7 * Number - currentDayOfWeek + dayOfWeek);
             else
                 return dt.AddDays(7 * Number);
         }
