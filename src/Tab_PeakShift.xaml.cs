@@ -1334,11 +1334,11 @@ namespace ZenraTix
         /// </summary>
         private void LoadUserSavedDefaultSetting_FirstProfile()
         {
-            string shot1 = Settings.Default.Tab_PS_Profile0_TS_StartTiming;
+            string starttime1 = Settings.Default.Tab_PS_Profile0_TS_StartTiming;
             string stoptime1 = Settings.Default.Tab_PS_Profile0_TS_StopTiming;
             // A stored time without ':' gives a one-element array, and value[1] then throws
             // IndexOutOfRangeException; non-numeric parts make int.Parse throw.
-            string[] value = shot1.Split(new char[] { Convert.ToChar(":") });
+            string[] value = starttime1.Split(new char[] { Convert.ToChar(":") });
             string[] value1 = stoptime1.Split(new char[] { Convert.ToChar(":") });
             this.uxStartTime.CurrentHour = int.Parse(value[0]);
             this.uxStartTime.CurrentMin = int.Parse(value[1]);
@@ -1450,9 +1450,9 @@ namespace ZenraTix
         /// </summary>
         private void LoadUserSavedDefaultSetting_SecondProfile()
         {
-            string shot1 = Settings.Default.Tab_PS_Profile1_TS_StartTiming;
+            string starttime1 = Settings.Default.Tab_PS_Profile1_TS_StartTiming;
             string stoptime1 = Settings.Default.Tab_PS_Profile1_TS_StopTiming;
-            string[] value = shot1.Split(new char[] { Convert.ToChar(":") });
+            string[] value = starttime1.Split(new char[] { Convert.ToChar(":") });
             string[] value1 = stoptime1.Split(new char[] { Convert.ToChar(":") });
             this.uxStartTime1.CurrentHour = int.Parse(value[0]);
             this.uxStartTime1.CurrentMin = int.Parse(value[1]);
@@ -1558,9 +1558,9 @@ namespace ZenraTix
         /// </summary>
         private void LoadUserSavedDefaultSetting_ThirdProfile()
         {
-            string shot1 = Settings.Default.Tab_PS_Profile2_TS_StartTiming;
+            string starttime1 = Settings.Default.Tab_PS_Profile2_TS_StartTiming;
             string stoptime1 = Settings.Default.Tab_PS_Profile2_TS_StopTiming;
-            string[] value = shot1.Split(new char[] { Convert.ToChar(":") });
+            string[] value = starttime1.Split(new char[] { Convert.ToChar(":") });
             string[] value1 = stoptime1.Split(new char[] { Convert.ToChar(":") });
             this.uxStartTime2.CurrentHour = int.Parse(value[0]);
             this.uxStartTime2.CurrentMin = int.Parse(value[1]);
@@ -1666,9 +1666,9 @@ namespace ZenraTix
         /// </summary>
         private void LoadUserSavedDefaultSetting_FourthProfile()
         {
-            string shot1 = Settings.Default.Tab_PS_Profile3_TS_StartTiming;
+            string starttime1 = Settings.Default.Tab_PS_Profile3_TS_StartTiming;
             string stoptime1 = Settings.Default.Tab_PS_Profile3_TS_StopTiming;
-            string[] value = shot1.Split(new char[] { Convert.ToChar(":") });
+            string[] value = starttime1.Split(new char[] { Convert.ToChar(":") });
             string[] value1 = stoptime1.Split(new char[] { Convert.ToChar(":") });
             this.uxStartTime3.CurrentHour = int.Parse(value[0]);
             this.uxStartTime3.CurrentMin = int.Parse(value[1]);
@@ -1774,9 +1774,9 @@ namespace ZenraTix
         /// </summary>
         private void LoadUserSavedDefaultSetting_FiveProfile()
         {
-            string shot1 = Settings.Default.Tab_PS_Profile4_TS_StartTiming;
+            string starttime1 = Settings.Default.Tab_PS_Profile4_TS_StartTiming;
             string stoptime1 = Settings.Default.Tab_PS_Profile4_TS_StopTiming;
-            string[] value = shot1.Split(new char[] { Convert.ToChar(":") });
+            string[] value = starttime1.Split(new char[] { Convert.ToChar(":") });
             string[] value1 = stoptime1.Split(new char[] { Convert.ToChar(":") });
             this.uxStartTime4.CurrentHour = int.Parse(value[0]);
             this.uxStartTime4.CurrentMin = int.Parse(value[1]);
